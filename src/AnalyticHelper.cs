@@ -51,11 +51,21 @@ public enum FIRE_EVENT
     VIDEOREWARD_COLLECTPOWER,
     VIDEOREWARD_SKIN,
     VIDEOREWARD_SPECIALOFFERCARD,
+
+    Facebook_Share,
+    Wrong_Play,
+    Wrong_Play_Fixed,
+    Button_Settings,
+    Button_Tips,
+    Button_DailyReward,
+    Button_Share,
+    First_Open_Game,
+    CONTINUE_GAME,
 }
 
 public enum LOGIN_TYPE
 {
-    login,logout
+    login,logout,Existing_User,New_User
 }
 
 public class AnalyticHelper

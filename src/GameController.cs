@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using i2.ts.PurchaseAll;
 
 //Game controller all game process
 public class GAME_CONFIG

@@ -170,7 +170,7 @@ public class SongItem : MonoBehaviour
         type = songType;
         songID = item.path;
         nameText.text = item.name;
-        if (songType == SONGTYPE.LOCK)
+        if (songType == SONGTYPE.LOCK || songType == SONGTYPE.LOCK_VIDEO)
         {
             price = item.diamonds;
             priceText.text = price.ToString ();

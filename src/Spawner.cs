@@ -588,7 +588,7 @@ public class Spawner : MonoBehaviour, GameSubscriber {
         return collitionBlock;
     }
 
-    public void Hit(Block bl, bool isTouchCombo) {
+    public void Hit(Block bl, bool isTouchCombo = false) {
         if (bl.sq.transform.localScale.x <= 10f) {
             bl.pj.SinkEffect();
         }

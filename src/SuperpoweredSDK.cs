@@ -141,6 +141,7 @@ public class SuperpoweredSDK : MonoBehaviour
 
 	public void PauseMusic()
 	{
+		musicPlay.CallStatic<string>("onSuperpoweredPause");
 	}
 
 	public void SetSpeed(float speed)

@@ -1,0 +1,5 @@
+public enum BackgroundLineState
+{
+    IDLE,
+    RUNNING
+}

@@ -1,0 +1,5 @@
+public enum Buy_Type
+{
+    SONG,
+    BALL
+}

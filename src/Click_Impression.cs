@@ -1,0 +1,5 @@
+public enum Click_Impression
+{
+    impression,
+    click
+}

@@ -1,0 +1,7 @@
+public enum FILE_DATA_STATUS
+{
+    NONE,
+    NEED_UPDATE,
+    READY,
+    ERROR
+}

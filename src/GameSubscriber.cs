@@ -1,0 +1,8 @@
+public interface GameSubscriber
+{
+    void gameOver();
+    void gameStart();
+    void gameContinue();
+    void onGame();
+    void offGame();
+}

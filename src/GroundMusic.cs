@@ -1,0 +1,125 @@
+using System.Collections;
+using UnityEngine;
+
+/// <summary>
+/// Music of the Home scene: the current song, or a song previewed from the list. A catalogue song
+/// missing on the device is copied or downloaded first.
+/// </summary>
+public class GroundMusic : MonoBehaviour
+{
+    public float fadeTime = 0.5f;
+    Coroutine musicCoroutine;
+
+    public void PlayMusic()
+    {
+        Play(CoreData.instance.GetCurrentSong(), null);
+    }
+
+    public void PlayMusicOnline(string songId)
+    {
+        AnalyticHelper.PreviewSong_Click(songId);
+        Item item;
+        if (RemoteFilesData.instance.IsLocalSong(songId))
+        {
+            item = RemoteFilesData.instance.localSongList[songId];
+        }
+        else
+        {
+            item = RemoteFilesData.instance.songList[songId];
+        }
+        // The row that asked for the preview has just set its spinner as loadingImg.
+        Play(item, SongItem.loadingImg);
+    }
+
+    public void StopMusic(bool flag = true)
+    {
+        if (musicCoroutine != null)
+        {
+            StopCoroutine(musicCoroutine);
+        }
+        if (SongItem.loadingImg != null)
+        {
+            SongItem.loadingImg.SetActive(false);
+        }
+
+        if (flag)
+        {
+            musicCoroutine = StartCoroutine(SmoothStop());
+        }
+        else
+        {
+            SuperpoweredSDK.instance.SetPosition(0, true);
+        }
+    }
+
+    void Play(Item item, GameObject loading)
+    {
+        if (musicCoroutine != null)
+        {
+            StopCoroutine(musicCoroutine);
+        }
+        musicCoroutine = StartCoroutine(LoadAndPlay(item, loading));
+    }
+
+    IEnumerator LoadAndPlay(Item item, GameObject loading)
+    {
+        if (loading != null)
+        {
+            loading.SetActive(true);
+        }
+
+        string path = item.path;
+        // Imported songs play from the player's own file; catalogue songs from the data folder.
+        if (!RemoteFilesData.instance.IsLocalSong(item.path))
+        {
+            bool download = RemoteFilesData.instance.IsNewData(item.path);
+            if (download)
+            {
+                RemoteFilesData.instance.PrepareRemoteData(item.path);
+            }
+
+            while (RemoteFilesData.instance.currentFileStatus != FILE_DATA_STATUS.READY)
+            {
+                if (RemoteFilesData.instance.currentFileStatus == FILE_DATA_STATUS.ERROR || (download && RemoteFilesData.instance.GetError() != null))
+                {
+                    if (loading != null)
+                    {
+                        loading.SetActive(false);
+                    }
+                    yield break;
+                }
+                yield return null;
+            }
+            path = RemoteFilesData.LocalPath(item.path);
+        }
+
+        SuperpoweredSDK.instance.LoadMusic(path);
+        while (!SuperpoweredSDK.instance.IsReady())
+        {
+            yield return null;
+        }
+
+        if (loading != null)
+        {
+            loading.SetActive(false);
+        }
+
+        if (!Configuration.instance.MusicIsOn())
+        {
+            SuperpoweredSDK.instance.SetVolume(0);
+        }
+        else
+        {
+            SuperpoweredSDK.instance.SetVolume(1);
+        }
+        SuperpoweredSDK.instance.SetPosition(item.startTime, false);
+        SuperpoweredSDK.instance.SmoothPlay(fadeTime);
+    }
+
+    IEnumerator SmoothStop()
+    {
+        SuperpoweredSDK.instance.SmoothStop(fadeTime);
+        yield return new WaitForSeconds(fadeTime);
+        SuperpoweredSDK.instance.SetPosition(0, true);
+    }
+}

@@ -1,0 +1,13 @@
+public enum LOCATION_NAME
+{
+    LOADING_GAME,
+    HOME,
+    BALL_LIST,
+    ACHIEVEMENT,
+    SETTINGS,
+    TIPS,
+    PREPARE_GAME,
+    PLAY_GAME,
+    CONTINUE_GAME,
+    RESULT_GAME
+}

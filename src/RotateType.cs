@@ -1,0 +1,5 @@
+public enum RotateType
+{
+    RIGHT,
+    LEFT
+}

@@ -1,0 +1,8 @@
+public enum SONGTYPE
+{
+    OPEN,
+    LOCK,
+    VIDEO,
+    INVITE,
+    LOCK_VIDEO
+}

@@ -1,0 +1,7 @@
+public enum SONG_PLAY_COST
+{
+    None,
+    Free,
+    Diamonds,
+    Video
+}

@@ -1,0 +1,8 @@
+public enum VIDEOREWARD
+{
+    UNLOCKBALL,
+    UPLOADSONG,
+    UNLOCKSONG,
+    X2DIAMOND,
+    CONTINUE
+}
