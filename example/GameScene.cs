@@ -41,7 +41,7 @@ public static class GameScene
         {
             BoxCollider tile = Build.Node("Road" + i, boostRoad.transform).AddComponent<BoxCollider>().Tagged("BoostRoad");
             tile.isTrigger = true;
-            tile.size = new Vector3(400, 1, 1000);
+            tile.size = new Vector3(400, 1, 400);
         }
         boostRoad.Hidden();
 
@@ -76,13 +76,13 @@ public static class GameScene
         gemEffect.AddComponent<ParticleSystem>();
         gemEffect.AddComponent<BoostGemEffect>();
         gemEffect.Hidden();
-        // The collector sweeps what the ball has left behind and below it; the death trigger lies lower,
-        // clear of the collector, and catches a ball that missed its platform.
-        GameObject collector = Build.Node("Collector", rig.transform, 0, -4, -10);
-        collector.AddComponent<BoxCollider>().size = new Vector3(400, 12, 4);
+        // The platforms climb straight up: the collector, under the camera, takes the platforms the ball has
+        // left behind below it; the death trigger lies lower still and catches a ball that missed.
+        GameObject collector = Build.Node("Collector", rig.transform, 0, -7, 0);
+        collector.AddComponent<BoxCollider>().size = new Vector3(400, 6, 400);
         collector.AddComponent<Rigidbody>().isKinematic = true;
         collector.AddComponent<Colletor>();
-        GameObject death = Build.Node("Death", rig.transform, 0, -14, 0);
+        GameObject death = Build.Node("Death", rig.transform, 0, -21, 0);
         death.AddComponent<BoxCollider>().size = new Vector3(400, 2, 400);
         death.AddComponent<DeathTrigger>();
         ParticleSystem snow = Build.Node("Snow", rig.transform).AddComponent<ParticleSystem>();
@@ -141,7 +141,7 @@ public static class GameScene
 
         GameObject combo = Build.Node("Combo", block.transform, 0, 2.5f, 0);
         combo.transform.localScale = Vector3.one * 0.035f;
-        combo.AddComponent<BoxCollider>().Tagged("Combo").size = new Vector3(80, 30, 80);
+        combo.AddComponent<BoxCollider>().Tagged("Combo").size = new Vector3(80, 60, 80);
         Renderer(combo, 2);
         Build.Node("Sparks", combo.transform).AddComponent<ParticleSystem>();
         combo.Hidden();
@@ -172,7 +172,7 @@ public static class GameScene
         }
     }
 
-    // A gem floats just above the platform, where a falling ball passes through it before landing.
+    // A gem floats just above the platform, where the ball passes through it before landing.
     static void Gem(Transform parent, string name, float x, float z)
     {
         GameObject gem = Build.Node(name, parent, x, 1.2f, z);

@@ -21,8 +21,8 @@ public static class RemoteVariables
 
     // JumpHeight must stay above Block_Span, or the landing speed in Physics2.Jump has no root.
     public static float Block_Span = 2f;
-    public static float Block_SpanZ = 12f;
-    public static float JumpHeight = 5f;
+    public static float Block_SpanZ = 0f;
+    public static float JumpHeight = 3.5f;
     public static int Block_Total = 10;
     public static int BoosterInterval = 30;
     public static float Block_MaxSize = 1f;

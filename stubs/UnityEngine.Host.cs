@@ -213,6 +213,7 @@ namespace UnityEngine
             Time.Reset();
             Input.Reset();
             Physics.Reset();
+            SceneManager.Reset();
             PlayerPrefs.Reload();
             lock (Records)
             {

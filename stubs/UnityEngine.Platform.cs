@@ -274,6 +274,9 @@ namespace UnityEngine.SceneManagement
 
         public static Scene GetActiveScene() { return new Scene { name = Host.activeScene }; }
 
+        // The handlers of an app that has ended go with it.
+        internal static void Reset() { sceneLoaded = null; }
+
         internal static void RaiseLoaded(string name)
         {
             if (sceneLoaded != null)

@@ -4,33 +4,188 @@ using Xunit;
 
 public class PlayTests : GameTest
 {
-    // Steers the held finger so the ball heads for the platform ahead of it.
+    // First launch: the tutorial song in the Game scene; the tap starts the run.
+    void StartRun()
+    {
+        Launch();
+        Host.TouchDown(540, 1000);
+        Host.Frame();
+        Assert.True(GameController.c.game);
+    }
+
+    // Steers the held finger so the ball heads for the next platform it has not landed on.
     static void Steer()
     {
         Transform ball = Ball.b.transform;
-        Block next = Spawner.s.blockList.Where(b => !b.hitFlag.activeSelf && b.obj.transform.position.z > ball.position.z - 6)
-            .OrderBy(b => b.obj.transform.position.z).FirstOrDefault();
+        Block next = Spawner.s.blockList.Where(b => !b.hitFlag.activeSelf && b.obj.transform.position.y > ball.position.y - 4)
+            .OrderBy(b => b.obj.transform.position.y).FirstOrDefault();
         if (next != null)
         {
-            float x = GameController.c.mousePos.x + (next.obj.transform.position.x - GameController.c.centerX) * Screen.width / RemoteVariables.FingerSpeed;
-            Host.TouchMove(x, 1000);
+            Host.TouchMove(GameController.c.mousePos.x + (next.obj.transform.position.x - GameController.c.centerX) * Screen.width / RemoteVariables.FingerSpeed, 1000);
         }
     }
 
-    [Fact]
-    public void SteeringOntoPlatformsScoresEveryLanding()
+    // Plays for a while, steering every frame.
+    static void Play(float seconds)
     {
-        Launch();
-        Assert.Equal("Game", Host.ActiveScene);
-        Host.TouchDown(540, 1000);
+        for (int i = 0; i < seconds * 60; i++)
+        {
+            Steer();
+            Host.Frame();
+        }
+    }
+
+    // Drags far to the side so the ball misses its platform and falls into the death trigger.
+    static void MissAndFall()
+    {
+        Host.TouchMove(0, 1000);
+        for (int i = 0; i < 600 && GameController.c.game; i++)
+        {
+            Host.Frame();
+        }
+        Assert.False(GameController.c.game);
+    }
+
+    [Fact]
+    public void SteeringOntoPlatformsScoresEveryLandingUntilTheBallFalls()
+    {
+        StartRun();
         int landings = 0;
-        for (int frame = 0; frame < 60 * 40 && GameController.c.game || frame < 5; frame++)
+        while (landings < 25)
         {
             Steer();
             int before = GameController.c.GetScore();
             Host.Frame();
-            if (GameController.c.GetScore() > before) landings++;
+            Assert.True(GameController.c.game, "fell after " + landings + " landings, stage " + GameAt());
+            if (GameController.c.GetScore() > before)
+            {
+                landings++;
+                Assert.Equal(GameController.c.GetScore().ToString(), TopBar.instance.scoreText.text);
+            }
         }
-        Assert.True(landings >= 20);
+        Assert.True(Spawner.s.spawnCount > RemoteVariables.Block_Total + 10);
+        Assert.True(Spawner.s.blockList.All(b => b.obj.activeSelf));
+
+        MissAndFall();
+        Assert.True(Recorded("play die"));
+        Assert.True(UIController.ui.continueui.activeSelf);
+    }
+
+    static string GameAt()
+    {
+        return string.Join(" ", Spawner.s.blockList.Select(b => b.obj.name + b.obj.transform.position + (b.hitFlag.activeSelf ? "h" : "") + (b.pj.enabled ? "" : ""))) + " ball " + Ball.b.transform.position;
+    }
+
+    [Fact]
+    public void ScoreAddsTheBaseAndTheComboBonus()
+    {
+        StartRun();
+        GameController c = GameController.c;
+        c.ResetVariables();
+        Assert.Equal(1, c.IncreaseScore());
+        c.IncreaseBonusScore();
+        c.IncreaseBonusScore();
+        c.IncreaseBaseScore();
+        Assert.Equal(4, c.IncreaseScore());
+        c.ResetBonusScore();
+        Assert.Equal(2, c.IncreaseScore());
+        Assert.Equal(7, c.GetScore());
+    }
+
+    [Fact]
+    public void StageWindowsAndLevelsFollowTheSpawnAndPlayCounts()
+    {
+        Launch();
+        // Stage 0 (Normal, 8 blocks at level 0) covers spawns 0 to 8: blocks from the fifth on are off the axis, the tenth is on it.
+        Assert.All(Spawner.s.blockList.Skip(4).Take(5), b => Assert.True(Mathf.Abs(b.obj.transform.position.x) >= 2));
+        Assert.Equal(0f, Spawner.s.blockList[9].obj.transform.position.x);
+        Assert.Equal(3f, Spawner.s.GetMaxDistance());
+
+        // The tenth play is a level up: the window grows to 10 blocks and takes the tenth block in.
+        PlayerPrefs.SetInt("PlayCount", 9);
+        Host.Run(() => GameController.c.GamePrepare());
+        Assert.True(Mathf.Abs(Spawner.s.blockList[9].obj.transform.position.x) >= 2);
+        Assert.Equal(4f, Spawner.s.GetMaxDistance());
+
+        Spawner.s.spawnCount = 2 * RemoteVariables.BoosterInterval;
+        Spawner.s.PrepareStage(true);
+        Assert.Equal(6f, Spawner.s.GetMaxDistance());
+        Spawner.s.spawnCount = 10 * RemoteVariables.BoosterInterval;
+        Spawner.s.PrepareStage(true);
+        Assert.Equal(6f, Spawner.s.GetMaxDistance());
+    }
+
+    [Fact]
+    public void SpeedStepsEveryBoosterIntervalAndTheMusicFollows()
+    {
+        StartRun();
+        Physics2 ph = Ball.b.ph;
+        Spawner.s.spawnCount = RemoteVariables.BoosterInterval - 1;
+        ph.Jump();
+        Assert.Equal(1f, ph.timeScale);
+
+        Spawner.s.spawnCount = 2 * RemoteVariables.BoosterInterval + RemoteVariables.BoosterInterval / 2;
+        ph.Jump();
+        Assert.Equal(1.15f, ph.timeScale, 3);
+        Assert.Equal(RemoteVariables.Block_SpanZ * 1.15f / Spawner.s.jumpTime, ph.forwardSpeed, 2);
+
+        Spawner.s.spawnCount = 100 * RemoteVariables.BoosterInterval;
+        ph.Jump();
+        Assert.Equal(2.3f, ph.timeScale, 3);
+        float position = SuperpoweredSDK.instance.GetPosition();
+        Host.Frames(6);
+        Assert.Equal(0.23f, SuperpoweredSDK.instance.GetPosition() - position, 2);
+    }
+
+    // Releases spaced between half and twice the jump time count as badly timed.
+    static void ReleaseBadly(int times)
+    {
+        for (int i = 0; i < times; i++)
+        {
+            Play(0.5f);
+            Host.TouchUp();
+            Host.Frame();
+            Host.TouchDown(540, 1000);
+            Host.Frame();
+        }
+    }
+
+    [Fact]
+    public void GameOverShowsTheTouchTipContinueOrResult()
+    {
+        StartRun();
+        ReleaseBadly(3);
+        MissAndFall();
+        Assert.True(Host.Find("Canvas/TouchTip(Clone)") != null);
+        Assert.Equal("ON", Configuration.GetWrongPlay());
+        Assert.False(UIController.ui.continueui.activeSelf || UIController.ui.gameover.activeSelf);
+
+        // Reaching 30 turns the tip off for good; above Block_Total with continues left, the continue screen shows.
+        Host.Run(() => GameController.c.GamePrepare());
+        Host.TouchDown(540, 1000);
+        Host.Frame();
+        ReleaseBadly(3);
+        for (int i = 0; i < 30; i++)
+        {
+            GameController.c.IncreaseScore();
+        }
+        MissAndFall();
+        Assert.Equal("OFF", Configuration.GetWrongPlay());
+        Assert.True(Recorded("Wrong_Play_Fixed"));
+        Assert.True(UIController.ui.continueui.activeSelf);
+
+        // Without continues left the result screen shows, with an interstitial.
+        UIController.ui.continueui.SetActive(false);
+        GameController.c.replayCount = RemoteVariables.MaxContinue;
+        Host.Run(() => GameController.c.GamePrepare());
+        Host.TouchDown(540, 1000);
+        Host.Frame();
+        for (int i = 0; i < 30; i++)
+        {
+            GameController.c.IncreaseScore();
+        }
+        MissAndFall();
+        Assert.True(UIController.ui.gameover.activeSelf);
+        Assert.True(Recorded("interstitial impression"));
     }
 }
