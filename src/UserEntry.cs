@@ -209,6 +209,8 @@ public class UserEntry
 
     public long GetMyRank(string board)
     {
+        // Ranks are set by ordering the board's friends, so they follow the latest scores.
+        CoreUser.instance.GetFriendList(board);
         if (ranks.ContainsKey(board))
         {
             return ranks[board];

@@ -6,6 +6,7 @@ using System.Linq;
 using System.Text.Encodings.Web;
 using System.Text.Json;
 using System.Text.Json.Nodes;
+using System.Threading.Tasks;
 using UnityEngine;
 
 namespace Facebook.Unity
@@ -123,9 +124,10 @@ namespace Facebook.Unity
                     ResultDictionary = new Dictionary<string, object> { { "access_token", token.TokenString }, { "user_id", token.UserId } }
                 };
             }
+            // The login dialog answers after the call has returned.
             if (callback != null)
             {
-                callback(result);
+                Task.CompletedTask.ContinueWith(t => callback(result));
             }
         }
 

@@ -46,6 +46,48 @@ public abstract class GameTest : IDisposable
         Host.Wait(seconds);
     }
 
+    // First launch: the tutorial song in the Game scene; the tap starts the run.
+    protected void StartRun()
+    {
+        Launch();
+        Host.TouchDown(540, 1000);
+        Host.Frame();
+        Assert.True(GameController.c.game);
+    }
+
+    // Steers the held finger so the ball heads for the next platform it has not landed on.
+    protected static void Steer()
+    {
+        Transform ball = Ball.b.transform;
+        Block next = Spawner.s.blockList.Where(b => !b.hitFlag.activeSelf && b.obj.transform.position.y > ball.position.y - 4)
+            .OrderBy(b => b.obj.transform.position.y).FirstOrDefault();
+        if (next != null)
+        {
+            Host.TouchMove(GameController.c.mousePos.x + (next.obj.transform.position.x - GameController.c.centerX) * Screen.width / RemoteVariables.FingerSpeed, 1000);
+        }
+    }
+
+    // Plays for a while, steering every frame.
+    protected static void Play(float seconds)
+    {
+        for (int i = 0; i < seconds * 60; i++)
+        {
+            Steer();
+            Host.Frame();
+        }
+    }
+
+    // Drags far to the side so the ball misses its platform and falls into the death trigger.
+    protected static void MissAndFall()
+    {
+        Host.TouchMove(0, 1000);
+        for (int i = 0; i < 600 && GameController.c.game; i++)
+        {
+            Host.Frame();
+        }
+        Assert.False(GameController.c.game);
+    }
+
     protected void Click(string path)
     {
         Assert.True(Host.Click(path), "no active button at " + path);

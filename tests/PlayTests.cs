@@ -4,48 +4,6 @@ using Xunit;
 
 public class PlayTests : GameTest
 {
-    // First launch: the tutorial song in the Game scene; the tap starts the run.
-    void StartRun()
-    {
-        Launch();
-        Host.TouchDown(540, 1000);
-        Host.Frame();
-        Assert.True(GameController.c.game);
-    }
-
-    // Steers the held finger so the ball heads for the next platform it has not landed on.
-    static void Steer()
-    {
-        Transform ball = Ball.b.transform;
-        Block next = Spawner.s.blockList.Where(b => !b.hitFlag.activeSelf && b.obj.transform.position.y > ball.position.y - 4)
-            .OrderBy(b => b.obj.transform.position.y).FirstOrDefault();
-        if (next != null)
-        {
-            Host.TouchMove(GameController.c.mousePos.x + (next.obj.transform.position.x - GameController.c.centerX) * Screen.width / RemoteVariables.FingerSpeed, 1000);
-        }
-    }
-
-    // Plays for a while, steering every frame.
-    static void Play(float seconds)
-    {
-        for (int i = 0; i < seconds * 60; i++)
-        {
-            Steer();
-            Host.Frame();
-        }
-    }
-
-    // Drags far to the side so the ball misses its platform and falls into the death trigger.
-    static void MissAndFall()
-    {
-        Host.TouchMove(0, 1000);
-        for (int i = 0; i < 600 && GameController.c.game; i++)
-        {
-            Host.Frame();
-        }
-        Assert.False(GameController.c.game);
-    }
-
     [Fact]
     public void SteeringOntoPlatformsScoresEveryLandingUntilTheBallFalls()
     {
@@ -56,7 +14,7 @@ public class PlayTests : GameTest
             Steer();
             int before = GameController.c.GetScore();
             Host.Frame();
-            Assert.True(GameController.c.game, "fell after " + landings + " landings, stage " + GameAt());
+            Assert.True(GameController.c.game);
             if (GameController.c.GetScore() > before)
             {
                 landings++;
@@ -69,11 +27,6 @@ public class PlayTests : GameTest
         MissAndFall();
         Assert.True(Recorded("play die"));
         Assert.True(UIController.ui.continueui.activeSelf);
-    }
-
-    static string GameAt()
-    {
-        return string.Join(" ", Spawner.s.blockList.Select(b => b.obj.name + b.obj.transform.position + (b.hitFlag.activeSelf ? "h" : "") + (b.pj.enabled ? "" : ""))) + " ball " + Ball.b.transform.position;
     }
 
     [Fact]

@@ -1,0 +1,110 @@
+using UnityEngine;
+using UnityEngine.Purchasing;
+using UnityEngine.UI;
+using Xunit;
+
+public class ShopAdsAnalyticsTests : GameTest
+{
+    string Gems()
+    {
+        return Host.Find("Canvas/Top/Gems").GetComponent<Text>().text;
+    }
+
+    [Fact]
+    public void ShopPurchasesAreCreditedOnlyWhenPaidAndNoAdsStopsBannersAndInterstitials()
+    {
+        Launch();
+        Host.Quit();
+        Launch();
+        Click("Canvas/Top/Shop");
+        Host.Frame();
+        Assert.True(Recorded("iap_impression"));
+
+        Click("Canvas/Shop(Clone)/Pack1");
+        Assert.True(Recorded("purchase SmallDiamondPack: declined"));
+        Assert.Equal("15", Gems());
+
+        UnityPurchasing.ApproveNextPurchaseForTest();
+        Click("Canvas/Shop(Clone)/Pack1");
+        Assert.Equal("515", Gems());
+        Assert.Equal(515, CoreData.instance.GetDiamonds());
+        Assert.True(Recorded("currency_income item_source=PURCHASE item_value=500"));
+
+        // After the no-ads pack, a later launch shows no banner, and the interstitial a game over asks for does not show.
+        UnityPurchasing.ApproveNextPurchaseForTest();
+        Click("Canvas/Shop(Clone)/Pack4");
+        Host.Quit();
+        Launch();
+        Assert.Equal("Home", Host.ActiveScene);
+        Host.Run(() => AdsManager.instance.RequestInterstitialVideo());
+        Assert.False(Recorded("[AdNetwork]"));
+
+        Click("Canvas/Top/Shop");
+        UnityPurchasing.ApproveNextPurchaseForTest();
+        Click("Canvas/Shop(Clone)/Pack5");
+        Assert.Equal(1, PlayerPrefs.GetInt("vip", 0));
+        Assert.Equal("515", Gems());
+        Assert.Empty(Host.Errors);
+    }
+
+    // Holds the finger at the side so the ball misses its platform and falls.
+    static void Fall()
+    {
+        Host.TouchDown(540, 1000);
+        Host.Frame();
+        for (int i = 0; i < 11; i++)
+        {
+            GameController.c.IncreaseScore();
+        }
+        Host.TouchMove(0, 1000);
+        for (int i = 0; i < 600 && GameController.c.game; i++)
+        {
+            Host.Frame();
+        }
+        Assert.True(UIController.ui.continueui.activeSelf);
+    }
+
+    [Fact]
+    public void VideoContinuesTheRunAndInterstitialAndBannerReportTheirImpressions()
+    {
+        Launch();
+        Assert.True(Recorded("[Analytics] bad_impression location=LOADING_GAME"));
+        Assert.True(Recorded("[AppsFlyer] banner_ad_click_1"));
+
+        Fall();
+        Click("Canvas/Continue/Video");
+        Assert.False(UIController.ui.continueui.activeSelf);
+        Assert.Equal(1, GameController.c.replayCount);
+        Assert.True(Recorded("rad_impression location=CONTINUE_GAME reward=CONTINUE"));
+        Assert.True(Recorded("[AppsFlyer] video_ads_1"));
+
+        Fall();
+        Click("Canvas/Continue/Cancel");
+        Assert.True(UIController.ui.gameover.activeSelf);
+        Assert.True(Recorded("[Firebase Analytics] fad_impression location=RESULT_GAME"));
+        Assert.True(Recorded("[AppsFlyer] interstitial_ads_1"));
+        Assert.Empty(Host.Errors);
+    }
+
+    [Fact]
+    public void EventsReachBothAnalyticsScreensAreReportedAndSessionsAreClosedAtTheNextStart()
+    {
+        // An event logged before Firebase is ready waits for it.
+        CoreUser.firebaseStatus = CoreUser.FirebaseStatus.INIT;
+        AnalyticHelper.FireString("early");
+        Assert.False(Recorded("[Firebase Analytics] early"));
+
+        Launch();
+        Assert.True(Recorded("[Firebase Analytics] early"));
+        Assert.True(Recorded("[Firebase Analytics] screen item_name=LOADING_GAME"));
+        Assert.True(Recorded("[Analytics] session country=US start_time="));
+        Assert.False(Recorded("duration="));
+        Host.Quit();
+
+        Launch();
+        Assert.True(Recorded("[Analytics] screen item_name=HOME"));
+        Assert.True(Recorded("[Firebase Analytics] session country=US duration="));
+        Assert.True(Recorded("[AppsFlyer] session_2"));
+        Assert.Empty(Host.Errors);
+    }
+}
