@@ -44,11 +44,11 @@ public class GroundMusic : MonoBehaviour
 
         if (flag)
         {
-            musicCoroutine = StartCoroutine(SmoothStop());
+            SuperpoweredSDK.instance.SmoothStop(fadeTime);
         }
         else
         {
-            SuperpoweredSDK.instance.SetPosition(0, true);
+            SuperpoweredSDK.instance.PauseMusic();
         }
     }
 
@@ -114,12 +114,5 @@ public class GroundMusic : MonoBehaviour
         }
         SuperpoweredSDK.instance.SetPosition(item.startTime, false);
         SuperpoweredSDK.instance.SmoothPlay(fadeTime);
-    }
-
-    IEnumerator SmoothStop()
-    {
-        SuperpoweredSDK.instance.SmoothStop(fadeTime);
-        yield return new WaitForSeconds(fadeTime);
-        SuperpoweredSDK.instance.SetPosition(0, true);
     }
 }
