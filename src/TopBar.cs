@@ -31,10 +31,14 @@ public class TopBar : MonoBehaviour
 
     /// <summary>
     /// Adds change to the gems (negative to spend); only income with a known source is reported.
+    /// Collected gems were already added as they were picked up.
     /// </summary>
     public void UpdateDiamond(int change, Income_Type type = Income_Type.NONE)
     {
-        CoreData.instance.IncreaseDiamonds(change);
+        if (type != Income_Type.COLLECT_DIAMOND)
+        {
+            CoreData.instance.IncreaseDiamonds(change);
+        }
         diamiondText.text = CoreData.instance.GetDiamonds().ToString();
 
         if (change > 0 && type != Income_Type.NONE)

@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-public class BallsAchievementsTests : HomeTest
+public class BallsAchievementsTests : GameTest
 {
     const string Grid = "Canvas/Balls/Grid/";
     const string List = "Canvas/Achievements/Scroll View/Content/";

@@ -12,14 +12,11 @@ public class FacebookTests : GameTest
     const string Row = "Canvas/Home/Songs/Scroll View/Content/Opened(Clone)/";
 
     // A later launch, which opens Home, with the player's best on the first song and the database given.
-    void LaunchHome(int best, string database)
+    void LaunchHomeWithDatabase(int best, string database)
     {
         File.WriteAllText(Path.Combine(dataPath, "firebase.json"), database);
         Environment.SetEnvironmentVariable("GAME_FACEBOOK_FRIENDS", "200:Bob,300:Cy,400:Dee");
-        Launch();
-        CoreData.SetBestScore(best, "The_Cavalry.mp3");
-        Host.Quit();
-        Launch();
+        LaunchHome(() => CoreData.SetBestScore(best, "The_Cavalry.mp3"));
     }
 
     void LogIn()
@@ -35,15 +32,10 @@ public class FacebookTests : GameTest
         return JsonNode.Parse(File.ReadAllText(Path.Combine(dataPath, "firebase.json")))["Users"]["uid100"];
     }
 
-    static string Text(string path)
-    {
-        return Host.Find(path).GetComponent<Text>().text;
-    }
-
     [Fact]
     public void ANewPlayerIsRecordedFromTheLocalBestsAndPaidForLoginAndOneShare()
     {
-        LaunchHome(40, "{}");
+        LaunchHomeWithDatabase(40, "{}");
         Click(Login);
         Assert.False(SceneFader.instance.overlay.activeSelf);
         Assert.Null(CoreUser.instance.user);
@@ -67,7 +59,7 @@ public class FacebookTests : GameTest
     [Fact]
     public void AnExistingRecordReplacesTheLocalProgress()
     {
-        LaunchHome(0, "{\"Users\":{\"uid100\":{\"fbId\":\"100\",\"scores\":{\"The_Cavalry\":70,\"Total\":70},"
+        LaunchHomeWithDatabase(0, "{\"Users\":{\"uid100\":{\"fbId\":\"100\",\"scores\":{\"The_Cavalry\":70,\"Total\":70},"
             + "\"gameData\":\"{\\\"diamonds\\\":400,\\\"perfect_count\\\":9}\"}},\"Links\":{\"100\":\"uid100\"}}");
         LogIn();
         Assert.True(Recorded("Type=Existing_User"));
@@ -81,7 +73,7 @@ public class FacebookTests : GameTest
     [Fact]
     public void BoardsListThePlayerAndFriendsByScoreWithRanks()
     {
-        LaunchHome(50, "{\"Users\":{"
+        LaunchHomeWithDatabase(50, "{\"Users\":{"
             + "\"uid200\":{\"name\":\"Bob\",\"scores\":{\"The_Cavalry\":30,\"Total\":200}},"
             + "\"uid300\":{\"name\":\"Cy\",\"scores\":{\"The_Cavalry\":80,\"Total\":120}},"
             + "\"uid900\":{\"name\":\"Stranger\",\"scores\":{\"The_Cavalry\":99,\"Total\":99}}},"

@@ -2,8 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Reflection;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 // The game keeps its singletons in statics, so tests run one at a time.
@@ -34,6 +37,8 @@ public abstract class GameTest : IDisposable
         {
             pair.Key.SetValue(null, pair.Value);
         }
+        // The same platforms and gems at every run.
+        UnityEngine.Random.InitState(1);
         Host.Output = line => { lock (output) { output.Add(line); } };
         Scenes.Register();
         Host.Reset();
@@ -46,13 +51,21 @@ public abstract class GameTest : IDisposable
         Host.Wait(seconds);
     }
 
+    // A first launch plays the tutorial; the next one opens Home.
+    protected void LaunchHome(Action between = null)
+    {
+        Launch();
+        if (between != null) Host.Run(between);
+        Host.Quit();
+        Launch();
+        Assert.Equal("Home", Host.ActiveScene);
+    }
+
     // First launch: the tutorial song in the Game scene; the tap starts the run.
     protected void StartRun()
     {
         Launch();
-        Host.TouchDown(540, 1000);
-        Host.Frame();
-        Assert.True(GameController.c.game);
+        Tap();
     }
 
     // Steers the held finger so the ball heads for the next platform it has not landed on.
@@ -86,6 +99,38 @@ public abstract class GameTest : IDisposable
             Host.Frame();
         }
         Assert.False(GameController.c.game);
+    }
+
+    // Adds to the score, then lets the ball fall.
+    protected static void Die(int score)
+    {
+        for (int i = 0; i < score; i++)
+        {
+            GameController.c.IncreaseScore();
+        }
+        MissAndFall();
+    }
+
+    // Touches down again after a game over screen, which starts the run.
+    protected static void Tap()
+    {
+        Host.TouchDown(540, 1000);
+        Host.Frame();
+        Assert.True(GameController.c.game);
+    }
+
+    protected static string Text(string path)
+    {
+        return Host.Find(path).GetComponent<Text>().text;
+    }
+
+    protected static int FreePort()
+    {
+        TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+        probe.Start();
+        int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+        probe.Stop();
+        return port;
     }
 
     protected void Click(string path)

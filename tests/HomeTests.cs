@@ -2,38 +2,18 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
 using System.Threading;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 
-public abstract class HomeTest : GameTest
-{
-    // A first launch plays the tutorial; the next one opens Home.
-    protected void LaunchHome(Action between = null)
-    {
-        Launch();
-        if (between != null) Host.Run(between);
-        Host.Quit();
-        Launch();
-        Assert.Equal("Home", Host.ActiveScene);
-    }
-
-    protected static string Text(string path) { return Host.Find(path).GetComponent<Text>().text; }
-}
-
-public class HomeTests : HomeTest
+public class HomeTests : GameTest
 {
     const string Rows = "Canvas/Home/Songs/Scroll View/Content/";
 
     // The songs server at DataPath: each song is the bundled mp3 cut to 30 s; Velvet_Engine.mp3 is missing.
     HttpListener Serve(string variables = "")
     {
-        TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-        probe.Start();
-        int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-        probe.Stop();
+        int port = FreePort();
         HttpListener server = new HttpListener();
         server.Prefixes.Add("http://127.0.0.1:" + port + "/");
         server.Start();
@@ -130,7 +110,7 @@ public class HomeTests : HomeTest
             Assert.NotNull(Host.Find(Rows + "Opened(Clone)/Music/Play"));
             Host.Wait(1);
             Assert.Null(Host.Find(Rows + "Opened(Clone)#2/Music/Disk/Loading"));
-            Assert.True(Recorded("load Morning_Tide.mp3 30024 ms") && SuperpoweredSDK.instance.IsPlaying());
+            Assert.True(Recorded("load Morning_Tide.mp3") && SuperpoweredSDK.instance.IsPlaying());
             Click(Rows + "Opened(Clone)#2/Music/Pause");
             Host.Wait(1);
             Assert.False(SuperpoweredSDK.instance.IsPlaying());

@@ -1,6 +1,5 @@
 using System.IO;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 
 public class ImportTests : GameTest
@@ -13,14 +12,12 @@ public class ImportTests : GameTest
     }
 
     // Two mp3 files on the card, then a later launch, which opens Home.
-    void LaunchHome()
+    void LaunchHomeWithSongs()
     {
         Directory.CreateDirectory(Path.Combine(dataPath, "Music"));
         File.Copy(Path.Combine(Application.streamingAssetsPath, "The_Cavalry.mp3"), Song("Alpha"));
         File.Copy(Path.Combine(Application.streamingAssetsPath, "The_Cavalry.mp3"), Song("Beta"));
-        Launch();
-        Host.Quit();
-        Launch();
+        LaunchHome();
     }
 
     void Import(string button, string row)
@@ -31,15 +28,10 @@ public class ImportTests : GameTest
         Host.Wait(1);
     }
 
-    static string Text(string path)
-    {
-        return Host.Find(path).GetComponent<Text>().text;
-    }
-
     [Fact]
     public void ImportsArePaidAsChosenListedFirstRemovedAndReadBack()
     {
-        LaunchHome();
+        LaunchHomeWithSongs();
         Import("Button1", "Row(Clone)");
         Assert.True(Recorded("LocalSong_Add Type=Free"));
         Assert.Equal(15, CoreData.instance.GetDiamonds());
@@ -67,7 +59,7 @@ public class ImportTests : GameTest
     [Fact]
     public void ARowWhoseFileIsGoneShowsItsPathAndAPresentOnePlays()
     {
-        LaunchHome();
+        LaunchHomeWithSongs();
         Import("Button1", "Row(Clone)");
         Import("Button2", "Row(Clone)#1");
         Assert.True(Recorded("LocalSong_Add Type=Video"));

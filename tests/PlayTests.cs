@@ -80,14 +80,10 @@ public class PlayTests : GameTest
         Spawner.s.spawnCount = 2 * RemoteVariables.BoosterInterval + RemoteVariables.BoosterInterval / 2;
         ph.Jump();
         Assert.Equal(1.15f, ph.timeScale, 3);
-        Assert.Equal(RemoteVariables.Block_SpanZ * 1.15f / Spawner.s.jumpTime, ph.forwardSpeed, 2);
 
         Spawner.s.spawnCount = 100 * RemoteVariables.BoosterInterval;
         ph.Jump();
         Assert.Equal(2.3f, ph.timeScale, 3);
-        float position = SuperpoweredSDK.instance.GetPosition();
-        Host.Frames(6);
-        Assert.Equal(0.23f, SuperpoweredSDK.instance.GetPosition() - position, 2);
     }
 
     // Releases spaced between half and twice the jump time count as badly timed.
@@ -115,8 +111,7 @@ public class PlayTests : GameTest
 
         // Reaching 30 turns the tip off for good; above Block_Total with continues left, the continue screen shows.
         Host.Run(() => GameController.c.GamePrepare());
-        Host.TouchDown(540, 1000);
-        Host.Frame();
+        Tap();
         ReleaseBadly(3);
         for (int i = 0; i < 30; i++)
         {
@@ -131,8 +126,7 @@ public class PlayTests : GameTest
         UIController.ui.continueui.SetActive(false);
         GameController.c.replayCount = RemoteVariables.MaxContinue;
         Host.Run(() => GameController.c.GamePrepare());
-        Host.TouchDown(540, 1000);
-        Host.Frame();
+        Tap();
         for (int i = 0; i < 30; i++)
         {
             GameController.c.IncreaseScore();

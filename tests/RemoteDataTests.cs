@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Net;
-using System.Net.Sockets;
 using System.Text;
 using UnityEngine;
 using UnityEngine.UI;
@@ -10,15 +9,6 @@ using Xunit;
 
 public class RemoteDataTests : GameTest
 {
-    static int FreePort()
-    {
-        TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-        probe.Start();
-        int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-        probe.Stop();
-        return port;
-    }
-
     // Serves the given files at http://127.0.0.1:port/ until disposed.
     static HttpListener Serve(int port, Dictionary<string, string> files)
     {

@@ -1,31 +1,9 @@
 using System.IO;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 
 public class ResultTests : GameTest
 {
-    static string Text(string path)
-    {
-        return Host.Find(path).GetComponent<Text>().text;
-    }
-
-    static void Die(int score)
-    {
-        for (int i = 0; i < score; i++)
-        {
-            GameController.c.IncreaseScore();
-        }
-        MissAndFall();
-    }
-
-    static void Tap()
-    {
-        Host.TouchDown(540, 1000);
-        Host.Frame();
-        Assert.True(GameController.c.game);
-    }
-
     [Fact]
     public void ContinueCountsDownToTheResultOrPutsTheBallBackForGemsOrAVideo()
     {
@@ -53,7 +31,8 @@ public class ResultTests : GameTest
 
         Die(0);
         Click("Canvas/Continue/Video");
-        Assert.True(Recorded("reward=CONTINUE"));
+        Assert.True(Recorded("rad_impression location=CONTINUE_GAME reward=CONTINUE"));
+        Assert.True(Recorded("[AppsFlyer] video_ads_1"));
         Assert.Equal(2, GameController.c.replayCount);
         Assert.True(UIController.ui.gameui.activeSelf && !UIController.ui.continueui.activeSelf);
     }
@@ -63,28 +42,43 @@ public class ResultTests : GameTest
     {
         StartRun();
         GameController.c.replayCount = RemoteVariables.MaxContinue;
-        GameController.c.diamond = 3;
-        Die(110);
+        // Plays until a gem is picked up, and off the boost road.
+        for (int i = 0; i < 3600 && (GameController.c.diamond == 0 || Ball.b.ph.boosting); i++)
+        {
+            Steer();
+            Host.Frame();
+        }
+        int gems = GameController.c.diamond;
+        Assert.InRange(gems, 1, 100);
+        Assert.Equal(15 + gems, CoreData.instance.GetDiamonds());
+        GameController.c.ResetBonusScore();
+        while (GameController.c.GetScore() < 110)
+        {
+            GameController.c.IncreaseScore();
+        }
+        MissAndFall();
+        int score = GameController.c.GetScore();
         Assert.True(UIController.ui.gameover.activeSelf);
         Host.Frame();
-        Assert.NotEqual("110", Text("Canvas/Result/Score"));
+        Assert.NotEqual(score.ToString(), Text("Canvas/Result/Score"));
         Host.Wait(1.5f);
-        Assert.Equal("110", Text("Canvas/Result/Score"));
-        Assert.Equal(110, CoreData.GetBestScore("The_Cavalry.mp3"));
-        Assert.Equal(110, CoreData.GetBestScore("Total"));
+        Assert.Equal(score.ToString(), Text("Canvas/Result/Score"));
+        Assert.Equal(score, CoreData.GetBestScore("The_Cavalry.mp3"));
+        Assert.Equal(score, CoreData.GetBestScore("Total"));
         Assert.Equal(2, CoreData.GetBestStars("The_Cavalry.mp3"));
         Assert.True(Host.Find("Canvas/AchievementPopUp(Clone)") != null);
-        Assert.Equal(18, CoreData.instance.GetDiamonds());
+        Assert.Equal(15 + gems, CoreData.instance.GetDiamonds());
+        Assert.True(Recorded("item_source=COLLECT_DIAMOND item_value=" + gems));
 
-        // With 18 gems no locked song is affordable: the suggestion is the song that unlocks by video.
+        // Short of 150 gems no locked song is affordable: the suggestion is the song that unlocks by video.
         Assert.Equal("Paper Comets", Text("Canvas/Result/NextSong/Name"));
         Click("Canvas/Result/NextSong/Video");
         Assert.Equal(SONGTYPE.OPEN, CoreData.GetSongType("Paper_Comets.mp3", "LOCK_VIDEO"));
         Assert.NotNull(Host.Find("Canvas/Result/NextSong/Play"));
 
         Click("Canvas/Result/X2Diamond/VideoButton");
-        Assert.Equal(21, CoreData.instance.GetDiamonds());
-        Assert.Equal(6, GameController.c.diamond);
+        Assert.Equal(15 + 2 * gems, CoreData.instance.GetDiamonds());
+        Assert.Equal(2 * gems, GameController.c.diamond);
 
         Click("Canvas/Result/Share");
         Host.Frame();

@@ -47,38 +47,15 @@ public class ShopAdsAnalyticsTests : GameTest
         Assert.Empty(Host.Errors);
     }
 
-    // Holds the finger at the side so the ball misses its platform and falls.
-    static void Fall()
-    {
-        Host.TouchDown(540, 1000);
-        Host.Frame();
-        for (int i = 0; i < 11; i++)
-        {
-            GameController.c.IncreaseScore();
-        }
-        Host.TouchMove(0, 1000);
-        for (int i = 0; i < 600 && GameController.c.game; i++)
-        {
-            Host.Frame();
-        }
-        Assert.True(UIController.ui.continueui.activeSelf);
-    }
-
     [Fact]
-    public void VideoContinuesTheRunAndInterstitialAndBannerReportTheirImpressions()
+    public void InterstitialAndBannerReportTheirImpressions()
     {
         Launch();
         Assert.True(Recorded("[Analytics] bad_impression location=LOADING_GAME"));
         Assert.True(Recorded("[AppsFlyer] banner_ad_click_1"));
 
-        Fall();
-        Click("Canvas/Continue/Video");
-        Assert.False(UIController.ui.continueui.activeSelf);
-        Assert.Equal(1, GameController.c.replayCount);
-        Assert.True(Recorded("rad_impression location=CONTINUE_GAME reward=CONTINUE"));
-        Assert.True(Recorded("[AppsFlyer] video_ads_1"));
-
-        Fall();
+        Tap();
+        Die(11);
         Click("Canvas/Continue/Cancel");
         Assert.True(UIController.ui.gameover.activeSelf);
         Assert.True(Recorded("[Firebase Analytics] fad_impression location=RESULT_GAME"));
@@ -97,13 +74,14 @@ public class ShopAdsAnalyticsTests : GameTest
         Launch();
         Assert.True(Recorded("[Firebase Analytics] early"));
         Assert.True(Recorded("[Firebase Analytics] screen item_name=LOADING_GAME"));
-        Assert.True(Recorded("[Analytics] session country=US start_time="));
+        string country = "country=" + SuperpoweredSDK.instance.GetDeviceCountry();
+        Assert.True(Recorded("[Analytics] session " + country + " start_time="));
         Assert.False(Recorded("duration="));
         Host.Quit();
 
         Launch();
         Assert.True(Recorded("[Analytics] screen item_name=HOME"));
-        Assert.True(Recorded("[Firebase Analytics] session country=US duration="));
+        Assert.True(Recorded("[Firebase Analytics] session " + country + " duration="));
         Assert.True(Recorded("[AppsFlyer] session_2"));
         Assert.Empty(Host.Errors);
     }
