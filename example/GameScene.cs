@@ -37,11 +37,13 @@ public static class GameScene
         scoreEffect.Hidden();
 
         GameObject boostRoad = Build.Node("BoostRoad");
-        for (int i = 0; i < 6; i++)
+        // The collector moves each passed tile up by Block_Total spans; a tile is thicker than the
+        // boosting ball's step in one frame, so none is skipped.
+        for (int i = 0; i < RemoteVariables.Block_Total; i++)
         {
             BoxCollider tile = Build.Node("Road" + i, boostRoad.transform).AddComponent<BoxCollider>().Tagged("BoostRoad");
             tile.isTrigger = true;
-            tile.size = new Vector3(400, 1, 400);
+            tile.size = new Vector3(400, 4, 400);
         }
         boostRoad.Hidden();
 

@@ -9,7 +9,12 @@ public static class Popups
         Host.RegisterPrefab("Popups/MessagePopup", MessagePopupPrefab);
         Host.RegisterPrefab("Popups/Shop", ShopPrefab);
         Host.RegisterPrefab("Popups/RateUs", RateUsPrefab);
-        Host.RegisterPrefab("Popups/TouchTip", () => NoticePrefab("TouchTip", "Touch to play"));
+        // Closing the touch tip leads back to the prepare screen, as the result's Replay does.
+        Host.RegisterPrefab("Popups/TouchTip", () => NoticePrefab("TouchTip", "Touch to play", p =>
+        {
+            p.Close();
+            UIController.ui.gameover.GetComponent<GameCompletedUI>().Replay();
+        }));
         Host.RegisterPrefab("Popups/EasterEvent", () => NoticePrefab("EasterEvent", "Event"));
         Host.RegisterPrefab("Popups/AchievementPopUp", AchievementPopUpPrefab);
         Host.RegisterPrefab("Popups/DailyGift", DailyGiftPrefab);
@@ -61,12 +66,12 @@ public static class Popups
     }
 
     // A popup that only shows a text until closed.
-    static GameObject NoticePrefab(string name, string text)
+    static GameObject NoticePrefab(string name, string text, System.Action<PopupUI> close = null)
     {
         GameObject go = Build.Ui(name);
         PopupUI popup = go.AddComponent<PopupUI>();
         Build.Label("Title", go.transform, text, 0, 200);
-        Build.Button("Close", go.transform, popup, p => p.Close(), "Close", 0, -200);
+        Build.Button("Close", go.transform, popup, close ?? (p => p.Close()), "Close", 0, -200);
         return go;
     }
 

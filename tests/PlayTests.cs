@@ -24,6 +24,23 @@ public class PlayTests : GameTest
         Assert.True(Spawner.s.spawnCount > RemoteVariables.Block_Total + 10);
         Assert.True(Spawner.s.blockList.All(b => b.obj.activeSelf));
 
+        // A boost climbs the road and scores for every tile it passes.
+        for (int i = 0; i < 3600 && !Ball.b.ph.boosting; i++)
+        {
+            Steer();
+            Host.Frame();
+        }
+        float start = Ball.b.transform.position.y;
+        int score = GameController.c.GetScore();
+        int points = GameController.c.GetBaseScore();
+        while (Ball.b.ph.boosting)
+        {
+            Host.Frame();
+        }
+        int tiles = (int)((Ball.b.transform.position.y - start) / Physics2.BOOST_ROAD_SPAN);
+        Assert.InRange(tiles, 30, 50);
+        Assert.Equal(tiles * points, GameController.c.GetScore() - score);
+
         MissAndFall();
         Assert.True(Recorded("play die"));
         Assert.True(UIController.ui.continueui.activeSelf);
@@ -108,9 +125,10 @@ public class PlayTests : GameTest
         Assert.True(Host.Find("Canvas/TouchTip(Clone)") != null);
         Assert.Equal("ON", Configuration.GetWrongPlay());
         Assert.False(UIController.ui.continueui.activeSelf || UIController.ui.gameover.activeSelf);
+        Click("Canvas/TouchTip(Clone)/Close");
+        Assert.True(UIController.ui.gameui.activeSelf);
 
         // Reaching 30 turns the tip off for good; above Block_Total with continues left, the continue screen shows.
-        Host.Run(() => GameController.c.GamePrepare());
         Tap();
         ReleaseBadly(3);
         for (int i = 0; i < 30; i++)
