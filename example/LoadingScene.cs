@@ -7,7 +7,7 @@ using UnityEngine.UI;
 // and the loading screen.
 public static class LoadingScene
 {
-    public const int BallCount = 8;
+    public const int BallCount = 10;
 
     public static void Create()
     {
@@ -16,7 +16,7 @@ public static class LoadingScene
         for (int i = 0; i < BallCount; i++)
         {
             coreData.ballGradient[i] = new Gradient();
-            coreData.ballGradient[i].SetKeys(new[] { new GradientColorKey(Color.white, 0), new GradientColorKey(new Color(i / 8f, 0.5f, 1f), 1) });
+            coreData.ballGradient[i].SetKeys(new[] { new GradientColorKey(Color.white, 0), new GradientColorKey(new Color(i / (float)BallCount, 0.5f, 1f), 1) });
         }
         coreData.achievementList = Achievements();
 

@@ -7,6 +7,7 @@ using UnityEngine;
 public class AdsManager : MonoBehaviour
 {
     public static AdsManager instance;
+    public bool bannerShown;
 
     float savedVolume;
 
@@ -38,6 +39,7 @@ public class AdsManager : MonoBehaviour
         {
             return;
         }
+        bannerShown = true;
         AdNetwork.ShowBanner(() =>
         {
             AnalyticHelper.Bad(Click_Impression.impression);

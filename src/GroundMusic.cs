@@ -67,6 +67,8 @@ public class GroundMusic : MonoBehaviour
         {
             loading.SetActive(true);
         }
+        // The row that asked turns to Pause after this call, before a failure can turn it back.
+        yield return null;
 
         string path = item.path;
         // Imported songs play from the player's own file; catalogue songs from the data folder.
@@ -82,10 +84,7 @@ public class GroundMusic : MonoBehaviour
             {
                 if (RemoteFilesData.instance.currentFileStatus == FILE_DATA_STATUS.ERROR || (download && RemoteFilesData.instance.GetError() != null))
                 {
-                    if (loading != null)
-                    {
-                        loading.SetActive(false);
-                    }
+                    LoadFailed(loading);
                     yield break;
                 }
                 yield return null;
@@ -94,8 +93,14 @@ public class GroundMusic : MonoBehaviour
         }
 
         SuperpoweredSDK.instance.LoadMusic(path);
+        float waitUntil = Time.time + Util.MUSIC_LOAD_TIMEOUT;
         while (!SuperpoweredSDK.instance.IsReady())
         {
+            if (Time.time >= waitUntil)
+            {
+                LoadFailed(loading);
+                yield break;
+            }
             yield return null;
         }
 
@@ -114,5 +119,25 @@ public class GroundMusic : MonoBehaviour
         }
         SuperpoweredSDK.instance.SetPosition(item.startTime, false);
         SuperpoweredSDK.instance.SmoothPlay(fadeTime);
+    }
+
+    // Hides the spinner and puts the playing row back to Play.
+    void LoadFailed(GameObject loading)
+    {
+        if (loading != null)
+        {
+            loading.SetActive(false);
+        }
+        Animation disk = SongItem.diskAnimPlaying;
+        if (disk != null)
+        {
+            disk.Stop();
+            SongItem.diskAnimPlaying = null;
+            if (disk.transform.parent.Find("Pause") != null)
+            {
+                disk.transform.parent.Find("Pause").gameObject.SetActive(false);
+                disk.transform.parent.Find("Play").gameObject.SetActive(true);
+            }
+        }
     }
 }

@@ -1,4 +1,5 @@
 using UnityEngine;
+using UnityEngine.Purchasing;
 using UnityEngine.UI;
 
 /// <summary>
@@ -30,6 +31,11 @@ public class Shop : PopupUI
     public void Buy(int pack)
     {
         SoundManager.instance.PlayGameButton();
+        Product product = InAppPurchaser.instance.GetProduct(pack);
+        if (product != null)
+        {
+            AnalyticHelper.IAP_Click(product.definition.id, product.metadata.localizedTitle, product.metadata.localizedPriceString);
+        }
         InAppPurchaser.instance.BuyProduct(pack);
     }
 

@@ -243,8 +243,7 @@ public class SongList : MonoBehaviour {
     }
 
     /// <summary>
-    /// Marks the song open, then swaps the locked row for an opened row at the same spot. The new
-    /// row is not stored in items, so the next rebuild makes another one.
+    /// Marks the song open, then swaps the locked row for an opened row at the same spot.
     /// </summary>
     public void OpenSong(Transform source)
     {
@@ -255,6 +254,7 @@ public class SongList : MonoBehaviour {
         go.SetActive (true);
         go.transform.SetParent (openedItem.transform.parent, false);
         go.transform.localPosition = source.localPosition;
+        items[songId] = go;
         Destroy(source.gameObject);
     }
 

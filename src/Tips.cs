@@ -24,7 +24,11 @@ public class Tips : PopupUI
     public override void Close()
     {
         SoundManager.instance.PlayGameButton();
-        HomeManager.instance.homeContainer.SetActive(true);
+        // Gives back the home panel unless another tab was opened meanwhile.
+        if (!System.Array.Exists(HomeManager.instance.contentTabs, tab => tab.activeSelf))
+        {
+            HomeManager.instance.homeContainer.SetActive(true);
+        }
         Destroy(gameObject);
     }
 

@@ -5,7 +5,7 @@ using UnityEngine;
 
 public static class Util
 {
-    const float MUSIC_LOAD_TIMEOUT = 5f;
+    public const float MUSIC_LOAD_TIMEOUT = 5f;
 
     /// <summary>
     /// Opens the prefab Resources/Popups/name on the scene's Canvas.
@@ -44,7 +44,6 @@ public static class Util
 
     static IEnumerator GoToGamePlay_IE(string songId)
     {
-        CoreData.SetCurrentSong(songId);
         SceneFader.instance.ShowOverlay();
 
         string path;
@@ -84,6 +83,8 @@ public static class Util
             path = RemoteFilesData.LocalPath(songId);
         }
 
+        // The song becomes the current one only once its file is there to play.
+        CoreData.SetCurrentSong(songId);
         SuperpoweredSDK.instance.LoadMusic(path);
         // A file the player cannot read goes on to the game after a while, which then shows
         // CANT_LOAD_SONG.
@@ -126,14 +127,14 @@ public static class Util
     }
 
     /// <summary>
-    /// A "Banner" child is the space kept free at the bottom of a list for the banner ad.
+    /// A "Banner" child is the space kept free at the bottom of a list while the banner ad shows.
     /// </summary>
     public static void UpdateBannerContent(Transform content)
     {
         Transform banner = content.Find("Banner");
         if (banner != null)
         {
-            banner.gameObject.SetActive(true);
+            banner.gameObject.SetActive(AdsManager.instance.bannerShown);
         }
     }
 

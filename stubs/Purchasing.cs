@@ -97,10 +97,25 @@ namespace UnityEngine.Purchasing
         {
             this.definition = definition;
             availableToPurchase = true;
+            metadata = new ProductMetadata(definition.id);
         }
 
         public ProductDefinition definition { get; private set; }
         public bool availableToPurchase { get; private set; }
+        public ProductMetadata metadata { get; private set; }
+    }
+
+    // The store's texts for a product: this store has no price list, so the title is the id and the price is empty.
+    public class ProductMetadata
+    {
+        internal ProductMetadata(string title)
+        {
+            localizedTitle = title;
+            localizedPriceString = "";
+        }
+
+        public string localizedTitle { get; private set; }
+        public string localizedPriceString { get; private set; }
     }
 
     public class ProductCollection
@@ -147,6 +162,12 @@ namespace UnityEngine.Purchasing
     public static class UnityPurchasing
     {
         static bool approveNext;
+
+        // An approval not used by one launch does not carry into the next.
+        static UnityPurchasing()
+        {
+            Host.AddResetAction(() => approveNext = false);
+        }
 
         public static void Initialize(IStoreListener listener, ConfigurationBuilder builder)
         {

@@ -67,7 +67,7 @@ public class BallsAchievementsTests : GameTest
         Assert.Equal("Unlock 5 balls", Text(List + "Item(Clone)#21/Title"));
         Assert.Null(Host.Find(List + "Item(Clone)#21/Status"));
         Assert.Equal("Unlock every ball", Text(List + "Item(Clone)#12/Title"));
-        Assert.Equal("<color='#FFBC00'>5</color>/8", Text(List + "Item(Clone)#12/Status/Progress"));
+        Assert.Equal("<color='#FFBC00'>5</color>/10", Text(List + "Item(Clone)#12/Status/Progress"));
 
         Click(List + "Item(Clone)#12/Claim");
         Click(List + "Item(Clone)#21/Claim");

@@ -78,6 +78,11 @@ public class HomeTests : GameTest
         Assert.Equal("How to play", Text("Canvas/Tips(Clone)/Page2"));
         Click("Canvas/Tips(Clone)/Close");
         Assert.NotNull(Host.Find("Canvas/Home"));
+        Click("Canvas/Home/HowTo");
+        Click("Canvas/Menu/Achievements");
+        Click("Canvas/Tips(Clone)/Close");
+        Assert.Null(Host.Find("Canvas/Home"));
+        Click("Canvas/Menu/Home");
         Click("Canvas/Home/Event");
         Assert.NotNull(Host.Find("Canvas/EasterEvent(Clone)"));
         Assert.Empty(Host.Errors);
@@ -149,6 +154,13 @@ public class HomeTests : GameTest
             Host.Wait(1);
             Assert.StartsWith("404", Text("SceneFader/Message"));
             Assert.Equal("Home", Host.ActiveScene);
+            Assert.Equal("The_Cavalry.mp3", CoreData.instance.GetCurrentSong().path);
+
+            // A preview that cannot be had puts its row back to Play.
+            Click(Rows + "Opened(Clone)#4/Music/Play");
+            Host.Wait(1);
+            Assert.NotNull(Host.Find(Rows + "Opened(Clone)#4/Music/Play"));
+            Assert.Null(Host.Find(Rows + "Opened(Clone)#4/Music/Disk/Loading"));
 
             Click(Rows + "Opened(Clone)#2");
             Host.Wait(2);

@@ -1,5 +1,7 @@
 using System.IO;
+using System.Linq;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 public class ImportTests : GameTest
@@ -32,8 +34,11 @@ public class ImportTests : GameTest
     public void ImportsArePaidAsChosenListedFirstRemovedAndReadBack()
     {
         LaunchHomeWithSongs();
+        Click(List + "Video(Clone)");
         Import("Button1", "Row(Clone)");
         Assert.True(Recorded("LocalSong_Add Type=Free"));
+        // The song unlocked before the import keeps a single row.
+        Assert.Single(Host.Find(List.TrimEnd('/')).transform.Cast<Transform>(), row => row.gameObject.activeSelf && row.Find("Name") != null && row.Find("Name").GetComponent<Text>().text == "Morning Tide");
         Assert.Equal(15, CoreData.instance.GetDiamonds());
         Assert.Contains(Util.Base64Encode(Song("Alpha")), File.ReadAllText(Path.Combine(dataPath, "songlocal.csv")));
 

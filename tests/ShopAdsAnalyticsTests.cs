@@ -13,14 +13,14 @@ public class ShopAdsAnalyticsTests : GameTest
     [Fact]
     public void ShopPurchasesAreCreditedOnlyWhenPaidAndNoAdsStopsBannersAndInterstitials()
     {
-        Launch();
-        Host.Quit();
-        Launch();
+        LaunchHome();
+        Assert.NotNull(Host.Find("Canvas/Home/Songs/Banner"));
         Click("Canvas/Top/Shop");
         Host.Frame();
         Assert.True(Recorded("iap_impression"));
 
         Click("Canvas/Shop(Clone)/Pack1");
+        Assert.True(Recorded("iap_click item_id=SmallDiamondPack item_name=SmallDiamondPack"));
         Assert.True(Recorded("purchase SmallDiamondPack: declined"));
         Assert.Equal("15", Gems());
 
@@ -36,6 +36,7 @@ public class ShopAdsAnalyticsTests : GameTest
         Host.Quit();
         Launch();
         Assert.Equal("Home", Host.ActiveScene);
+        Assert.Null(Host.Find("Canvas/Home/Songs/Banner"));
         Host.Run(() => AdsManager.instance.RequestInterstitialVideo());
         Assert.False(Recorded("[AdNetwork]"));
 
