@@ -1,7 +1,9 @@
-// Stand-in for the Facebook SDK for Unity and its MiniJSON: the user and friends come from settings (GAME_FACEBOOK_USER, GAME_FACEBOOK_FRIENDS).
+// Stand-in for the Facebook SDK for Unity and its MiniJSON: the user and friends come from settings (GAME_FACEBOOK_USER, GAME_FACEBOOK_FRIENDS);
+// a login is kept in the data folder as the SDK keeps its token.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.IO;
 using System.Linq;
 using System.Text.Encodings.Web;
 using System.Text.Json;
@@ -75,7 +77,7 @@ namespace Facebook.Unity
 
     public static class FB
     {
-        // A new launch starts logged out.
+        // A new launch starts logged out until Init gives back a kept login.
         static FB()
         {
             Host.AddResetAction(() =>
@@ -96,6 +98,13 @@ namespace Facebook.Unity
         {
             IsInitialized = true;
             Host.Record("Facebook", "init");
+            // The login kept from an earlier launch comes back while GAME_FACEBOOK_USER still names that user.
+            KeyValuePair<string, string>[] user = People("GAME_FACEBOOK_USER");
+            if (user.Length > 0 && File.Exists(LoginFile()) && File.ReadAllText(LoginFile()) == user[0].Key)
+            {
+                AccessToken.CurrentAccessToken = Token(user[0]);
+                Host.Record("Facebook", "logged in " + user[0].Key + " " + user[0].Value + " (kept)");
+            }
             if (onInitComplete != null)
             {
                 onInitComplete();
@@ -114,9 +123,9 @@ namespace Facebook.Unity
             }
             else
             {
-                AccessToken token = new AccessToken("token-" + user[0].Key, user[0].Key);
-                token.userName = user[0].Value;
+                AccessToken token = Token(user[0]);
                 AccessToken.CurrentAccessToken = token;
+                File.WriteAllText(LoginFile(), token.UserId);
                 Host.Record("Facebook", "login " + token.UserId + " " + token.userName + " (" + string.Join(",", permissions ?? new string[0]) + ")");
                 result = new Result
                 {
@@ -167,7 +176,19 @@ namespace Facebook.Unity
             }
         }
 
-        static KeyValuePair<string, string>[] People(string setting)
+        static AccessToken Token(KeyValuePair<string, string> user)
+        {
+            AccessToken token = new AccessToken("token-" + user.Key, user.Key);
+            token.userName = user.Value;
+            return token;
+        }
+
+        static string LoginFile()
+        {
+            return Path.Combine(Application.persistentDataPath, "facebook-login.txt");
+        }
+
+        internal static KeyValuePair<string, string>[] People(string setting)
         {
             string text = Environment.GetEnvironmentVariable(setting) ?? "";
             return text.Split(',', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries)

@@ -361,10 +361,27 @@ namespace Firebase.Auth
     {
         static FirebaseAuth defaultInstance = new FirebaseAuth();
 
-        // A new launch starts signed out, with no listeners from the last one.
+        // A new launch starts with no listeners from the last one.
         static FirebaseAuth()
         {
             Host.AddResetAction(() => defaultInstance = new FirebaseAuth());
+        }
+
+        // The user signed in at an earlier launch (Facebook id, uid, name in the data folder) comes back while
+        // GAME_FACEBOOK_USER still names them; otherwise the launch starts signed out.
+        FirebaseAuth()
+        {
+            string[] saved = File.Exists(UserFile()) ? File.ReadAllLines(UserFile()) : new string[0];
+            KeyValuePair<string, string>[] user = Facebook.Unity.FB.People("GAME_FACEBOOK_USER");
+            if (saved.Length == 3 && user.Length > 0 && user[0].Key == saved[0])
+            {
+                CurrentUser = new FirebaseUser { UserId = saved[1], DisplayName = saved[2] };
+            }
+        }
+
+        static string UserFile()
+        {
+            return Path.Combine(Application.persistentDataPath, "firebase-auth.txt");
         }
 
         public event EventHandler StateChanged;
@@ -386,6 +403,7 @@ namespace Firebase.Auth
                 return Task.FromException<FirebaseUser>(new InvalidOperationException("The supplied auth credential is malformed or has expired."));
             }
             CurrentUser = new FirebaseUser { UserId = "uid" + token.UserId, DisplayName = token.userName, PhotoUrl = null };
+            File.WriteAllLines(UserFile(), new[] { token.UserId, CurrentUser.UserId, CurrentUser.DisplayName });
             Host.Record("Firebase Auth", "signed in " + CurrentUser.UserId + " (" + CurrentUser.DisplayName + ")");
             if (StateChanged != null)
             {

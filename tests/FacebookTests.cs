@@ -92,6 +92,33 @@ public class FacebookTests : GameTest
         Assert.Empty(Host.Errors);
     }
 
+    [Fact]
+    public void ALoginIsKeptAtTheNextLaunchWhichReportsANewBestWithoutLoggingInAgain()
+    {
+        LaunchHomeWithDatabase(10, "{}");
+        LogIn();
+        Assert.Equal(10, (int)Record()["scores"]["The_Cavalry"]);
+        Host.Quit();
+
+        Launch();
+        Assert.Equal("1", Text(Row + "Rank/Text"));
+        Click("Canvas/Home/Play");
+        Host.Wait(2);
+        Tap();
+        GameController.c.replayCount = RemoteVariables.MaxContinue;
+        Die(40);
+        Host.Wait(1);
+        Assert.Equal(GameController.c.GetScore(), (int)Record()["scores"]["The_Cavalry"]);
+        Assert.False(Recorded("[Facebook] login"));
+
+        // Another user on the same device starts logged out.
+        Host.Quit();
+        Environment.SetEnvironmentVariable("GAME_FACEBOOK_USER", "200:Bob");
+        Launch();
+        Assert.Null(CoreUser.instance.user);
+        Assert.Empty(Host.Errors);
+    }
+
     static string[] Board()
     {
         return Host.Find("Canvas/LeaderBoard(Clone)/Rows").transform.Cast<Transform>().Where(r => r.gameObject.activeSelf)
