@@ -129,7 +129,6 @@ public static class Popups
         Build.Label("Rank", board.rowTemplate.transform, "", -400);
         Build.Label("Name", board.rowTemplate.transform);
         Build.Label("Score", board.rowTemplate.transform, "", 400);
-        board.loginRow = Build.Button("Login", go.transform, board, b => b.Login(), "Log in to see your friends", 0, -500).gameObject;
         Build.Button("Close", go.transform, board, b => b.Close(), "Close", 0, -700);
         return go;
     }

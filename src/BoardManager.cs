@@ -4,13 +4,12 @@ using UnityEngine.UI;
 
 /// <summary>
 /// Friends' leaderboard of one board (a song id, or "Total"). Rows are copies of rowTemplate, whose
-/// children "Rank", "Name" and "Score" hold the texts; a player not logged in gets the login row.
+/// children "Rank", "Name" and "Score" hold the texts.
 /// </summary>
 public class BoardManager : PopupUI
 {
     public static BoardManager instance;
     public GameObject rowTemplate;
-    public GameObject loginRow;
     public Text titleText;
     public Text yourScoreText;
 
@@ -39,7 +38,7 @@ public class BoardManager : PopupUI
 
         AnalyticHelper.Rank_View(FIRE_EVENT.Rank_View_Song, board);
 
-        // Friends can arrive later (after a login from here, too), so the rows are built again then.
+        // Friends can arrive later, so the rows are built again then.
         handler = new CoreUser.FriendLoadedHandler(BuildRows);
         CoreUser.instance.onFriendLoaded += handler;
         BuildRows();
@@ -53,8 +52,6 @@ public class BoardManager : PopupUI
         }
         rows.Clear();
 
-        loginRow.SetActive(CoreUser.instance.user == null);
-
         List<UserEntry> users = CoreUser.instance.GetFriendList(board);
         for (int i = 0; i < users.Count; i++)
         {
@@ -67,12 +64,6 @@ public class BoardManager : PopupUI
             go.SetActive(true);
             rows.Add(go);
         }
-    }
-
-    public void Login()
-    {
-        SoundManager.instance.PlayGameButton();
-        CoreUser.instance.FacebookLogin();
     }
 
     void OnDestroy()

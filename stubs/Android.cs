@@ -85,9 +85,6 @@ namespace android.media
         }
 
         public void stop(int streamID) { }
-        public void autoPause() { }
-        public void autoResume() { }
-        public void release() { sounds.Clear(); }
     }
 
     public class MediaPlayer
@@ -99,6 +96,5 @@ namespace android.media
         public void setDataSource(java.io.FileDescriptor fd, long offset, long length) { path = fd.path; }
         public void prepare() { duration = (int)com.minonia.superpowered.MusicPlay.LengthMs(path); }
         public int getDuration() { return duration; }
-        public void release() { }
     }
 }

@@ -80,14 +80,8 @@ namespace Facebook.Unity
         // A new launch starts logged out until Init gives back a kept login.
         static FB()
         {
-            Host.AddResetAction(() =>
-            {
-                IsInitialized = false;
-                AccessToken.CurrentAccessToken = null;
-            });
+            Host.AddResetAction(() => AccessToken.CurrentAccessToken = null);
         }
-
-        public static bool IsInitialized { get; private set; }
 
         public static bool IsLoggedIn
         {
@@ -96,7 +90,6 @@ namespace Facebook.Unity
 
         public static void Init(InitDelegate onInitComplete, HideUnityDelegate onHideUnity = null)
         {
-            IsInitialized = true;
             Host.Record("Facebook", "init");
             // The login kept from an earlier launch comes back while GAME_FACEBOOK_USER still names that user.
             KeyValuePair<string, string>[] user = People("GAME_FACEBOOK_USER");

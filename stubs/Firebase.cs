@@ -249,11 +249,6 @@ namespace Firebase.Database
             return Write(path, FirebaseDatabase.ToNode(value));
         }
 
-        public Task SetRawJsonValueAsync(string jsonValue)
-        {
-            return Write(path, jsonValue == null ? null : JsonNode.Parse(jsonValue));
-        }
-
         public Task UpdateChildrenAsync(IDictionary<string, object> update)
         {
             foreach (var pair in update)
@@ -261,11 +256,6 @@ namespace Firebase.Database
                 Write(path + "/" + pair.Key, FirebaseDatabase.ToNode(pair.Value));
             }
             return Task.CompletedTask;
-        }
-
-        public Task RemoveValueAsync()
-        {
-            return Write(path, null);
         }
 
         static Task Write(string path, JsonNode value)
@@ -326,11 +316,6 @@ namespace Firebase.Database
         public bool HasChild(string path)
         {
             return FirebaseDatabase.At(node, path) != null;
-        }
-
-        public string GetRawJsonValue()
-        {
-            return node == null ? null : node.ToJsonString();
         }
     }
 }
@@ -422,18 +407,6 @@ namespace Firebase.Analytics
         internal object value;
 
         public Parameter(string parameterName, string parameterValue)
-        {
-            name = parameterName;
-            value = parameterValue;
-        }
-
-        public Parameter(string parameterName, long parameterValue)
-        {
-            name = parameterName;
-            value = parameterValue;
-        }
-
-        public Parameter(string parameterName, double parameterValue)
         {
             name = parameterName;
             value = parameterValue;

@@ -661,15 +661,6 @@ namespace UnityEngine
         public WaitForSeconds(float seconds) { this.seconds = seconds; }
     }
 
-    public sealed class WaitForEndOfFrame : YieldInstruction { }
-
-    public sealed class WaitUntil : YieldInstruction
-    {
-        internal Func<bool> predicate;
-
-        public WaitUntil(Func<bool> predicate) { this.predicate = predicate; }
-    }
-
     public sealed class Coroutine : YieldInstruction
     {
         internal readonly MonoBehaviour owner;
@@ -701,8 +692,6 @@ namespace UnityEngine
                     return op.isDone;
                 case Coroutine co:
                     return co.done;
-                case WaitUntil until:
-                    return until.predicate();
                 default:
                     return nextFrame;
             }
@@ -774,12 +763,7 @@ namespace UnityEngine
 
         public static float time { get { return inFixedStep ? fixedTimeNow : timeNow; } }
         public static float deltaTime { get { return inFixedStep ? fixedDeltaTime : delta; } }
-        public static float unscaledTime { get { return timeNow; } }
-        public static float unscaledDeltaTime { get { return delta; } }
-        public static float realtimeSinceStartup { get { return timeNow; } }
-        public static float fixedTime { get { return fixedTimeNow; } }
         public static float fixedDeltaTime { get; set; } = 0.02f;
-        public static float timeScale { get; set; } = 1f;
         public static int frameCount { get; internal set; }
 
         internal static void Reset()
@@ -803,7 +787,6 @@ namespace UnityEngine
         public static bool GetMouseButtonDown(int button) { return button == 0 && downFrame == Time.frameCount; }
         public static bool GetMouseButtonUp(int button) { return button == 0 && upFrame == Time.frameCount; }
         public static bool GetMouseButton(int button) { return button == 0 && (held || downFrame == Time.frameCount); }
-        public static int touchCount { get { return held ? 1 : 0; } }
 
         internal static void Press(Vector3 p)
         {
@@ -846,6 +829,5 @@ namespace UnityEngine
     {
         public static int width { get { return 1080; } }
         public static int height { get { return 1920; } }
-        public static float dpi { get { return 420; } }
     }
 }

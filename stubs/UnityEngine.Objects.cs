@@ -14,14 +14,6 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Field)]
     public class HideInInspector : Attribute { }
 
-    [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
-    public class RequireComponent : Attribute
-    {
-        public RequireComponent(Type t) { }
-    }
-
-    public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
-
     public class Object
     {
         [NonSerialized] internal bool destroyed;
@@ -62,18 +54,6 @@ namespace UnityEngine
             }
         }
 
-        public static void DestroyImmediate(Object obj)
-        {
-            if (obj is GameObject go)
-            {
-                Host.DestroyNow(go);
-            }
-            else if (obj is Component c)
-            {
-                Host.RemoveComponent(c);
-            }
-        }
-
         public static void DontDestroyOnLoad(Object obj)
         {
             GameObject go = obj is Component c ? c.gameObject : obj as GameObject;
@@ -108,17 +88,6 @@ namespace UnityEngine
             return clone;
         }
 
-        public static T FindObjectOfType<T>() where T : Object
-        {
-            foreach (Component c in Host.AllComponents())
-            {
-                if (c is T t && c.gameObject.activeInHierarchy)
-                {
-                    return t;
-                }
-            }
-            return null;
-        }
     }
 
     public sealed class GameObject : Object
@@ -209,21 +178,10 @@ namespace UnityEngine
             return null;
         }
 
-        public T[] GetComponents<T>()
-        {
-            return components.Where(c => c is T && !c.destroyed).Cast<T>().ToArray();
-        }
-
         public T GetComponentInChildren<T>(bool includeInactive = false)
         {
             return transformRef.Descendants(true).Where(t => includeInactive || t.gameObject.activeInHierarchy)
                 .Select(t => t.gameObject.GetComponent<T>()).FirstOrDefault(c => c != null);
-        }
-
-        public T[] GetComponentsInChildren<T>(bool includeInactive = false)
-        {
-            return transformRef.Descendants(true).Where(t => includeInactive || t.gameObject.activeInHierarchy)
-                .SelectMany(t => t.gameObject.GetComponents<T>()).ToArray();
         }
 
         public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
@@ -247,17 +205,6 @@ namespace UnityEngine
                 Host.Awaken(c);
             }
             return c;
-        }
-
-        public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            foreach (Component c in components.ToArray())
-            {
-                if (c is MonoBehaviour)
-                {
-                    Host.Invoke(c, methodName, value == null ? new object[0] : new[] { value });
-                }
-            }
         }
 
         // Only active objects are found; a path such as "Canvas/Home/Play" is followed through active children.
@@ -293,19 +240,6 @@ namespace UnityEngine
             return null;
         }
 
-        public static GameObject FindWithTag(string tag)
-        {
-            foreach (GameObject root in Host.Roots())
-            {
-                Transform t = root.transform.Descendants(true).FirstOrDefault(d => d.gameObject.tag == tag && d.gameObject.activeInHierarchy);
-                if (t != null)
-                {
-                    return t.gameObject;
-                }
-            }
-            return null;
-        }
-
         public override string name
         {
             get { return base.name; }
@@ -335,10 +269,7 @@ namespace UnityEngine
         public bool CompareTag(string t) { return gameObjectRef.tag == t; }
         public T GetComponent<T>() { return gameObjectRef.GetComponent<T>(); }
         public Component GetComponent(Type type) { return gameObjectRef.GetComponent(type); }
-        public T[] GetComponents<T>() { return gameObjectRef.GetComponents<T>(); }
         public T GetComponentInChildren<T>(bool includeInactive = false) { return gameObjectRef.GetComponentInChildren<T>(includeInactive); }
-        public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return gameObjectRef.GetComponentsInChildren<T>(includeInactive); }
-        public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) { gameObjectRef.SendMessage(methodName, value, options); }
     }
 
     public class Behaviour : Component
@@ -362,7 +293,6 @@ namespace UnityEngine
             }
         }
 
-        public bool isActiveAndEnabled { get { return enabledFlag && gameObject.activeInHierarchy; } }
     }
 
     public class MonoBehaviour : Behaviour
@@ -408,18 +338,6 @@ namespace UnityEngine
             }
         }
 
-        public void Invoke(string methodName, float time)
-        {
-            StartCoroutine(InvokeLater(methodName, time));
-        }
-
-        IEnumerator InvokeLater(string methodName, float time)
-        {
-            yield return new WaitForSeconds(time);
-            Host.Invoke(this, methodName);
-        }
-
-        public static void print(object message) { Debug.Log(message); }
     }
 
     public class Transform : Component, IEnumerable
@@ -439,18 +357,6 @@ namespace UnityEngine
         public Transform root { get { return parentRef == null ? this : parentRef.root; } }
         public int childCount { get { return children.Count; } }
         public Transform GetChild(int index) { return children[index]; }
-        public int GetSiblingIndex() { return parentRef == null ? 0 : parentRef.children.IndexOf(this); }
-
-        public void SetSiblingIndex(int index)
-        {
-            if (parentRef != null)
-            {
-                parentRef.children.Remove(this);
-                parentRef.children.Insert(Math.Min(index, parentRef.children.Count), this);
-            }
-        }
-
-        public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
 
         public Vector3 lossyScale
         {
@@ -473,12 +379,6 @@ namespace UnityEngine
         {
             get { return rotation.eulerAngles; }
             set { rotation = Quaternion.Euler(value); }
-        }
-
-        public Vector3 localEulerAngles
-        {
-            get { return localRotation.eulerAngles; }
-            set { localRotation = Quaternion.Euler(value); }
         }
 
         public Vector3 TransformPoint(Vector3 p)
@@ -520,8 +420,6 @@ namespace UnityEngine
                 rotation = q * rotation;
             }
         }
-
-        public void Translate(Vector3 v) { position += rotation * v; }
 
         public void SetParent(Transform p) { SetParent(p, true); }
 

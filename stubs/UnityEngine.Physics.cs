@@ -89,10 +89,8 @@ namespace UnityEngine
     public class Rigidbody : Component
     {
         public Vector3 velocity;
-        public Vector3 angularVelocity;
         public bool useGravity = true;
         public bool isKinematic;
-        public float mass = 1;
     }
 
     public class Collider : Behaviour

@@ -95,7 +95,6 @@ namespace UnityEngine
         public static void SetString(string key, string value) { Data[key] = "s:" + value; }
         public static bool HasKey(string key) { return Data.ContainsKey(key); }
         public static void DeleteKey(string key) { Data.Remove(key); }
-        public static void DeleteAll() { Data.Clear(); }
 
         public static void Save()
         {
@@ -153,8 +152,6 @@ namespace UnityEngine
     public static class Debug
     {
         public static void Log(object message) { Host.Output(message == null ? "Null" : message.ToString()); }
-        public static void LogFormat(string format, params object[] args) { Log(string.Format(format, args)); }
-        public static void LogWarning(object message) { Host.Output("Warning: " + message); }
 
         public static void LogError(object message)
         {
@@ -179,8 +176,6 @@ namespace UnityEngine
                 return hash.ToString("x8");
             }
         }
-
-        public static string deviceModel { get { return "Host"; } }
     }
 
     public static class ScreenCapture
@@ -272,8 +267,6 @@ namespace UnityEngine.SceneManagement
             return op;
         }
 
-        public static Scene GetActiveScene() { return new Scene { name = Host.activeScene }; }
-
         // The handlers of an app that has ended go with it.
         internal static void Reset() { sceneLoaded = null; }
 
@@ -302,8 +295,6 @@ namespace UnityEngine.Events
         List<PersistentCall> persistent = new List<PersistentCall>();
 
         public void AddListener(UnityAction call) { listeners.Add(call); }
-        public void RemoveListener(UnityAction call) { listeners.Remove(call); }
-        public void RemoveAllListeners() { listeners.Clear(); }
 
         public void AddPersistentListener<T>(T target, Action<T> call) where T : Object
         {
@@ -337,7 +328,6 @@ namespace UnityEngine.Events
         UnityEvent persistent = new UnityEvent();
 
         public void AddListener(UnityAction<T0> call) { listeners.Add(call); }
-        public void RemoveListener(UnityAction<T0> call) { listeners.Remove(call); }
 
         // A scene may wire a method that takes no argument.
         public void AddPersistentListener<T>(T target, Action<T> call) where T : Object { persistent.AddPersistentListener(target, call); }

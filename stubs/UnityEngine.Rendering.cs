@@ -138,7 +138,6 @@ namespace UnityEngine
     public class Renderer : Component
     {
         public Material[] sharedMaterials = new Material[0];
-        public bool enabled = true;
         [NonSerialized] bool instanced;
 
         // As in Unity, the first read gives this renderer its own copies of the shared materials.
@@ -159,12 +158,6 @@ namespace UnityEngine
                 instanced = true;
             }
         }
-
-        public Material material
-        {
-            get { return materials.FirstOrDefault(); }
-            set { materials = new[] { value }; }
-        }
     }
 
     public class MeshRenderer : Renderer { }
@@ -181,12 +174,7 @@ namespace UnityEngine
         public Color color = Color.white;
     }
 
-    public class Camera : Behaviour
-    {
-        public float fieldOfView = 60;
-        public float orthographicSize = 5;
-        public Color backgroundColor = Color.black;
-    }
+    public class Camera : Behaviour { }
 
     public class Animation : Behaviour
     {
@@ -317,7 +305,6 @@ namespace UnityEngine
 
         public void Stop() { playing = false; }
         public void Clear() { }
-        public void Pause() { playing = false; }
 
         public struct MainModule
         {
@@ -353,7 +340,6 @@ namespace UnityEngine
             }
 
             public Burst GetBurst(int index) { return ps.bursts[index]; }
-            public void SetBurst(int index, Burst burst) { ps.bursts[index] = burst; }
         }
 
         public struct ShapeModule

@@ -10,7 +10,6 @@ namespace UnityEngine
         public float alpha = 1f;
 
         public void SetAlpha(float value) { alpha = value; }
-        public float GetAlpha() { return alpha; }
     }
 
     public class Canvas : Behaviour { }
@@ -49,7 +48,6 @@ namespace UnityEngine.UI
     public class Text : Graphic
     {
         public string text = "";
-        public int fontSize = 14;
     }
 
     public class Image : Graphic
@@ -72,11 +70,6 @@ namespace UnityEngine.UI
         public class ButtonClickedEvent : UnityEvent { }
 
         public ButtonClickedEvent onClick = new ButtonClickedEvent();
-    }
-
-    public class Toggle : Selectable
-    {
-        public bool isOn;
     }
 
     public class ScrollRect : Behaviour

@@ -4,7 +4,6 @@ using System.IO;
 using System.Net;
 using System.Text;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 
 public class RemoteDataTests : GameTest
@@ -81,9 +80,8 @@ public class RemoteDataTests : GameTest
         // The server is gone: Home shows the new song and text from the saved files.
         Launch();
         Assert.Equal("Home", Host.ActiveScene);
-        GameObject row = Host.Find("Canvas/Home/Songs/Scroll View/Content/Opened(Clone)#1");
-        Assert.Equal("Silver Kite", row.transform.Find("Name").GetComponent<Text>().text);
-        Assert.Equal("Top score: --", row.transform.Find("Best").GetComponent<Text>().text);
+        Assert.Equal("Silver Kite", Text("Canvas/Home/Songs/Scroll View/Content/Opened(Clone)#1/Name"));
+        Assert.Equal("Top score: --", Text("Canvas/Home/Songs/Scroll View/Content/Opened(Clone)#1/Best"));
         Assert.Empty(Host.Errors);
     }
 

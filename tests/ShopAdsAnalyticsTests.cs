@@ -1,15 +1,9 @@
 using UnityEngine;
 using UnityEngine.Purchasing;
-using UnityEngine.UI;
 using Xunit;
 
 public class ShopAdsAnalyticsTests : GameTest
 {
-    string Gems()
-    {
-        return Host.Find("Canvas/Top/Gems").GetComponent<Text>().text;
-    }
-
     [Fact]
     public void ShopPurchasesAreCreditedOnlyWhenPaidAndNoAdsStopsBannersAndInterstitials()
     {
@@ -22,11 +16,11 @@ public class ShopAdsAnalyticsTests : GameTest
         Click("Canvas/Shop(Clone)/Pack1");
         Assert.True(Recorded("iap_click item_id=SmallDiamondPack item_name=SmallDiamondPack"));
         Assert.True(Recorded("purchase SmallDiamondPack: declined"));
-        Assert.Equal("15", Gems());
+        Assert.Equal("15", Text("Canvas/Top/Gems"));
 
         UnityPurchasing.ApproveNextPurchaseForTest();
         Click("Canvas/Shop(Clone)/Pack1");
-        Assert.Equal("515", Gems());
+        Assert.Equal("515", Text("Canvas/Top/Gems"));
         Assert.Equal(515, CoreData.instance.GetDiamonds());
         Assert.True(Recorded("currency_income item_source=PURCHASE item_value=500"));
 
@@ -44,7 +38,7 @@ public class ShopAdsAnalyticsTests : GameTest
         UnityPurchasing.ApproveNextPurchaseForTest();
         Click("Canvas/Shop(Clone)/Pack5");
         Assert.Equal(1, PlayerPrefs.GetInt("vip", 0));
-        Assert.Equal("515", Gems());
+        Assert.Equal("515", Text("Canvas/Top/Gems"));
         Assert.Empty(Host.Errors);
     }
 

@@ -1,6 +1,5 @@
 using System.IO;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 
 public class StartTests : GameTest
@@ -25,7 +24,7 @@ public class StartTests : GameTest
         Assert.Equal("Home", Host.ActiveScene);
         Assert.False(Configuration.instance.isTutorial);
         Assert.False(Recorded("First_Open_Game"));
-        Assert.Equal("First Gallop", Host.Find("Canvas/Home/Song").GetComponent<Text>().text);
-        Assert.Equal("15", Host.Find("Canvas/Top/Gems").GetComponent<Text>().text);
+        Assert.Equal("First Gallop", Text("Canvas/Home/Song"));
+        Assert.Equal("15", Text("Canvas/Top/Gems"));
     }
 }
