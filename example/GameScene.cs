@@ -38,12 +38,12 @@ public static class GameScene
 
         GameObject boostRoad = Build.Node("BoostRoad");
         // The collector moves each passed tile up by Block_Total spans; a tile is thicker than the
-        // boosting ball's step in one frame, so none is skipped.
+        // boosting ball's climb between two physics steps (up to two frames), so none is skipped.
         for (int i = 0; i < RemoteVariables.Block_Total; i++)
         {
             BoxCollider tile = Build.Node("Road" + i, boostRoad.transform).AddComponent<BoxCollider>().Tagged("BoostRoad");
             tile.isTrigger = true;
-            tile.size = new Vector3(400, 4, 400);
+            tile.size = new Vector3(400, 8, 400);
         }
         boostRoad.Hidden();
 
