@@ -146,7 +146,7 @@ public class AnalyticHelper
     public static void Bad(Click_Impression ci)
     {
         AnalyticHelper.LogEvent("bad_" + ci.ToString(), GetDefaultParam());
-        if(ci == Click_Impression.impression)
+        if(ci == Click_Impression.click)
             AppsFlyerInit.TrackAdBanner(AppsFlyerInit.KEY.banner_ad_click);
     }
 

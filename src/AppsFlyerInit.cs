@@ -113,7 +113,7 @@ public class AppsFlyerInit : MonoBehaviour
                 {
                     return "N";
                 }
-                value = (value / N) * N+N;
+                value = (value + N - 1) / N * N;
             }
         }
 

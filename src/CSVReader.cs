@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Text.RegularExpressions;
 using UnityEngine;
@@ -85,15 +86,18 @@ public class CSVReader : MonoBehaviour {
                             conf.name = str;
                         } else if (x == colBmp) {
                             // Default used when the cell does not parse, because TryParse writes
-                            // its own value even on failure.
-                            conf.bmp = 100;
-                            float.TryParse(str, out conf.bmp);
+                            // its own value even on failure. Numbers are written with a dot on any
+                            // locale.
+                            if (!float.TryParse(str, NumberStyles.Float, CultureInfo.InvariantCulture, out conf.bmp)) {
+                                conf.bmp = 100;
+                            }
                         } else if (x == colStartTime) {
                             conf.startTime = 0f;
-                            float.TryParse(str, out conf.startTime);
+                            float.TryParse(str, NumberStyles.Float, CultureInfo.InvariantCulture, out conf.startTime);
                         } else if (x == colDiamonds) {
-                            conf.diamonds = 50;
-                            int.TryParse(str, out conf.diamonds);
+                            if (!int.TryParse(str, out conf.diamonds)) {
+                                conf.diamonds = 50;
+                            }
                         } else if (x == colType) {
                             conf.type = str;
                         } else {

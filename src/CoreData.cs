@@ -163,7 +163,7 @@ public class CoreData : MonoBehaviour
 
             AnalyticHelper.ChangeBall(id + 1);
 
-            AnalyticHelper.Item_Usage(Buy_Type.SONG, id.ToString());
+            AnalyticHelper.Item_Usage(Buy_Type.BALL, id.ToString());
             PlayerPrefs.SetInt("selected_ball", id);
         }
     }
@@ -218,9 +218,10 @@ public class CoreData : MonoBehaviour
             {
                 AnalyticHelper.Item_Buy(Buy_Type.SONG, it.name, 0, id);
             }
-            AppsFlyerInit.TrackLvl();
-
             PlayerPrefs.SetString(id, SONGTYPE.OPEN.ToString());
+            // The cached count is dropped, so this song is counted.
+            PlayerPrefs.DeleteKey("SongUnlockCount");
+            AppsFlyerInit.TrackLvl();
             if (achievement)
             {
                 AchievementObj.CheckTypes(new AchievementType[] { AchievementType.UNLOCK_SONG_5, AchievementType.UNLOCK_SONG_10, AchievementType.UNLOCK_SONG_ALL });
@@ -266,8 +267,8 @@ public class CoreData : MonoBehaviour
 
     public static int SongUnlockCount()
     {
-        // The count is computed once and cached; zero is treated as "not yet computed", so zero
-        // open songs are recounted on every call.
+        // The count is cached until a song is unlocked; zero is treated as "not yet computed", so
+        // zero open songs are recounted on every call.
         int count = PlayerPrefs.GetInt("SongUnlockCount", 0);
         if (count == 0)
         {

@@ -2,6 +2,7 @@ using Facebook.MiniJSON;
 using Facebook.Unity;
 using Firebase.Auth;
 using Firebase.Database;
+using Firebase.Extensions;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -55,9 +56,7 @@ public class CoreUser : MonoBehaviour
         Firebase.DependencyStatus dependencyStatus = Firebase.FirebaseApp.CheckDependencies();
         if (dependencyStatus != Firebase.DependencyStatus.Available)
         {
-            // Continuation runs off the main thread, so InitializeFirebase and the status write
-            // may happen there.
-            Firebase.FirebaseApp.FixDependenciesAsync().ContinueWith(task =>
+            Firebase.FirebaseApp.FixDependenciesAsync().ContinueWithOnMainThread(task =>
             {
                 dependencyStatus = Firebase.FirebaseApp.CheckDependencies();
                 if (dependencyStatus == Firebase.DependencyStatus.Available)
@@ -78,10 +77,11 @@ public class CoreUser : MonoBehaviour
 
     void GetStats()
     {
-        Task t = instance.db.Child("Users").GetValueAsync().ContinueWith(task =>
+        Task t = instance.db.Child("Users").GetValueAsync().ContinueWithOnMainThread(task =>
         {
             if (task.IsFaulted)
             {
+                Debug.Log(task.Exception.ToString());
             }
             else if (task.IsCompleted)
             {
@@ -101,9 +101,9 @@ public class CoreUser : MonoBehaviour
         alldt += ",lastDate";
         alldt += ",lang";
         alldt += ",version";
+        alldt += ",Diamonds";
         alldt += ",Retry";
         alldt += ",Revive";
-        alldt += ",Diamonds";
         alldt += ",PerfectCount";
         alldt += ",SelectedTheme";
         alldt += "\n";
@@ -287,7 +287,7 @@ public class CoreUser : MonoBehaviour
     void FacebookLoginFireBase(string accessToken)
     {
         Firebase.Auth.Credential credential = Firebase.Auth.FacebookAuthProvider.GetCredential(accessToken);
-        auth.SignInWithCredentialAsync(credential).ContinueWith(task =>
+        auth.SignInWithCredentialAsync(credential).ContinueWithOnMainThread(task =>
         {
             if (task.IsCanceled || task.IsFaulted)
             {
@@ -311,14 +311,15 @@ public class CoreUser : MonoBehaviour
             if (needBonus)
             {
                 
-                // Flag is set before the request completes, so a failed load will not retry the
-                // bonus path on a later launch.
+                // Flag is set before the request completes; a failed load clears it, so a later
+                // launch takes the bonus path again.
                 PlayerPrefs.SetInt("bonus_fb_login", 1);
-                Task t = db.Child("Users").Child(user.auId).GetValueAsync().ContinueWith(task =>
+                Task t = db.Child("Users").Child(user.auId).GetValueAsync().ContinueWithOnMainThread(task =>
                 {
                     if (task.IsFaulted)
                     {
                         user = null;
+                        PlayerPrefs.SetInt("bonus_fb_login", 0);
                         Util.ShowMessage("Can't load the user. Please restart the game!");
                     }
                     else if (task.IsCompleted)
@@ -335,7 +336,7 @@ public class CoreUser : MonoBehaviour
                         {
                             AnalyticHelper.FacebookLogin(LOGIN_TYPE.New_User);
                             StartCoroutine(UpdateMyScores());
-                            user.createdDate = System.DateTime.Now.ToString("yyyy-MM-dd hh:mm:ss");
+                            user.createdDate = System.DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
                             user.Backup();
                             TopBar.instance.UpdateDiamond(50, Income_Type.ACHIEVEMENT);
                             
@@ -417,7 +418,7 @@ public class CoreUser : MonoBehaviour
                 // Each friend's Facebook id maps under Links to a Firebase user id; results arrive
                 // in any order, so completion is detected by counting callbacks, failed ones
                 // included.
-                Task t = db.Child("Links").Child(d["id"].ToString()).GetValueAsync().ContinueWith(task =>
+                Task t = db.Child("Links").Child(d["id"].ToString()).GetValueAsync().ContinueWithOnMainThread(task =>
                 {
                     count += 1;
                     if (task.IsFaulted)
@@ -455,7 +456,7 @@ public class CoreUser : MonoBehaviour
             {
                 foreach (UserEntry friend in friendList)
                 {
-                    Task t = db.Child("Users").Child(friend.auId).GetValueAsync().ContinueWith(task =>
+                    Task t = db.Child("Users").Child(friend.auId).GetValueAsync().ContinueWithOnMainThread(task =>
                     {
                         count += 1;
                         if (task.IsFaulted)

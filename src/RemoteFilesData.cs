@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Net;
 using System.Net.Cache;
@@ -171,9 +172,9 @@ public class RemoteFilesData : MonoBehaviour
 					}
 					// The version is stored only after the file is saved, so a failed write leaves
 					// the old version and a later check tries again.
-					SaveFile (www.text, fileName);
-
-					Configuration.SetDataVersion (RemoteVariables.DataVersion);
+					if (SaveFile (www.text, fileName)) {
+						Configuration.SetDataVersion (RemoteVariables.DataVersion);
+					}
 				}
 			}
 		
@@ -190,8 +191,9 @@ public class RemoteFilesData : MonoBehaviour
 				// The translation file is kept, and its version stored, only when the localization
 				// manager accepts the whole text.
 				if (isComplete) {
-					SaveFile (www.text, fileName);
-					Configuration.SetLanguageVersion (RemoteVariables.LanguageVersion);
+					if (SaveFile (www.text, fileName)) {
+						Configuration.SetLanguageVersion (RemoteVariables.LanguageVersion);
+					}
 				}
 			}
 		}
@@ -255,7 +257,7 @@ public class RemoteFilesData : MonoBehaviour
 		return level.ToString();
 	}
 
-	public void SaveFile(string data, string fileName){
+	public bool SaveFile(string data, string fileName){
 		try{
 			FileInfo file = new FileInfo (LocalPath (fileName));
 			StreamWriter writer;
@@ -269,11 +271,12 @@ public class RemoteFilesData : MonoBehaviour
 
 			writer.Write (data);
 			writer.Close ();
+			return true;
 		}
 		catch (Exception ex) {
 			Util.ShowMessage (ex.Message.ToString());
 		}
-
+		return false;
 	}
 
 	void SaveFileBinary(byte[] data, string fileName){
@@ -412,8 +415,8 @@ public class RemoteFilesData : MonoBehaviour
 				data += value.name + ",";
 			}
 
-			data += value.bmp + ",";
-			data += value.startTime + ",";
+			data += value.bmp.ToString(CultureInfo.InvariantCulture) + ",";
+			data += value.startTime.ToString(CultureInfo.InvariantCulture) + ",";
 			data += value.diamonds + ",";
 			data += value.type + ",";
 

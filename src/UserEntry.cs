@@ -151,7 +151,7 @@ public class UserEntry
     /// </summary>
     public void SaveProfiles()
     {
-        lastDate = DateTime.Now.ToString("yyyy-MM-dd hh:mm:ss");
+        lastDate = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
         lang = Application.systemLanguage.ToString();
         version = Application.version;
 

@@ -8,6 +8,7 @@ using System.Linq;
 using System.Text.Encodings.Web;
 using System.Text.Json;
 using System.Text.Json.Nodes;
+using System.Threading;
 using System.Threading.Tasks;
 using UnityEngine;
 
@@ -129,7 +130,7 @@ namespace Facebook.Unity
             // The login dialog answers after the call has returned.
             if (callback != null)
             {
-                Task.CompletedTask.ContinueWith(t => callback(result));
+                Task.CompletedTask.ContinueWith(t => callback(result), CancellationToken.None, TaskContinuationOptions.HideScheduler, Host.MainThread);
             }
         }
 

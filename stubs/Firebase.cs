@@ -6,6 +6,7 @@ using System.IO;
 using System.Linq;
 using System.Text.Json;
 using System.Text.Json.Nodes;
+using System.Threading;
 using System.Threading.Tasks;
 using UnityEngine;
 
@@ -33,6 +34,18 @@ namespace Firebase
         public static Task<DependencyStatus> FixDependenciesAsync()
         {
             return Task.FromResult(DependencyStatus.Available);
+        }
+    }
+}
+
+namespace Firebase.Extensions
+{
+    public static class TaskExtension
+    {
+        // Runs the continuation on the main thread, where the engine may be called.
+        public static Task ContinueWithOnMainThread<T>(this Task<T> task, Action<Task<T>> continuation)
+        {
+            return task.ContinueWith(continuation, CancellationToken.None, TaskContinuationOptions.HideScheduler, Host.MainThread);
         }
     }
 }
@@ -237,9 +250,19 @@ namespace Firebase.Database
             return new DatabaseReference(path + "/" + pathString);
         }
 
+        // A database that can't be read answers with a failed task, as the SDK does when it can't be reached.
         public Task<DataSnapshot> GetValueAsync()
         {
-            DataSnapshot snapshot = FirebaseDatabase.Read(path);
+            DataSnapshot snapshot;
+            try
+            {
+                snapshot = FirebaseDatabase.Read(path);
+            }
+            catch (Exception e)
+            {
+                Host.Record("Firebase Database", "get /" + path + " failed: " + e.Message);
+                return Task.FromException<DataSnapshot>(e);
+            }
             Host.Record("Firebase Database", "get /" + path + (snapshot.Exists ? "" : " (none)"));
             return Task.FromResult(snapshot);
         }

@@ -1,11 +1,13 @@
 // Stand-in for the Unity engine's player loop: the host's controls (scene and prefab registry, frame loop,
 // touch input, pause and quit), lifecycle messages, coroutines and the task scheduler that runs
-// continuations on the frame loop's thread between frames. Game code never calls Host.
+// continuations posted to the main thread between frames; as in Unity, a plain ContinueWith runs on a
+// pool thread, where engine calls throw. Game code never calls Host.
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using System.Threading;
 using System.Threading.Tasks;
 using UnityEngine.SceneManagement;
 
@@ -28,6 +30,7 @@ namespace UnityEngine
         static List<Component> pendingComponentDestroy = new List<Component>();
         static Dictionary<(Type, string, int), MethodInfo> methods = new Dictionary<(Type, string, int), MethodInfo>();
         static readonly FrameScheduler scheduler = new FrameScheduler();
+        static Thread mainThread;
 
         internal static bool building;
         internal static string activeScene = "";
@@ -226,18 +229,32 @@ namespace UnityEngine
             }
         }
 
-        // Runs host or game code on the frame loop's task scheduler, then the continuations it queued.
+        // Runs host or game code on the main thread, then the continuations posted to it.
         public static void Run(Action action)
         {
-            Task t = new Task(action);
-            t.RunSynchronously(scheduler);
-            if (t.IsFaulted)
+            mainThread = Thread.CurrentThread;
+            try
             {
-                LogException(t.Exception.InnerException);
+                action();
+            }
+            catch (Exception e)
+            {
+                LogException(e);
             }
             FlushDestroys();
             scheduler.Drain();
             FlushDestroys();
+        }
+
+        // The frame loop's scheduler: what is posted to the main thread runs there between frames.
+        internal static TaskScheduler MainThread { get { return scheduler; } }
+
+        internal static void CheckMainThread(string what)
+        {
+            if (mainThread != null && Thread.CurrentThread != mainThread)
+            {
+                throw new InvalidOperationException(what + " can only be called from the main thread.");
+            }
         }
 
         internal static void LogException(Exception e)

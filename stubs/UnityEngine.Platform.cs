@@ -56,6 +56,7 @@ namespace UnityEngine
         {
             get
             {
+                Host.CheckMainThread("PlayerPrefs");
                 if (data == null)
                 {
                     data = File.Exists(FilePath)
@@ -168,6 +169,7 @@ namespace UnityEngine
         {
             get
             {
+                Host.CheckMainThread("SystemInfo.deviceUniqueIdentifier");
                 uint hash = 2166136261;
                 foreach (char c in Environment.MachineName + Environment.UserName)
                 {

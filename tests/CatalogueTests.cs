@@ -1,3 +1,5 @@
+using System.Globalization;
+using System.IO;
 using UnityEngine;
 using Xunit;
 
@@ -24,5 +26,31 @@ public class CatalogueTests : GameTest
         Assert.Equal("Neon Harbour", CoreData.instance.GetCurrentSong().name);
         CoreData.SetCurrentSong("Gone.mp3");
         Assert.Equal("The_Cavalry.mp3", CoreData.instance.GetCurrentSong().path);
+    }
+
+    // A phone set to a language that writes 0,5 reads the dotted numbers as written; empty cells keep the defaults.
+    [Fact]
+    public void SavedCatalogueIsReadTheSameOnACommaLocaleAndEmptyCellsKeepTheDefaults()
+    {
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+        try
+        {
+            File.WriteAllText(Path.Combine(dataPath, "songconfig.csv"), "Path,Name,BMP,StartTime,Diamonds,Type,Normal\nA.mp3,A,,0.5,,LOCK,1\nB.mp3,B,95.5,0,0,OPEN,1\n");
+            Host.Run(() => new GameObject("Data", typeof(RemoteFilesData), typeof(CoreData)));
+            Configuration.SetDataVersion("1.1.0");
+
+            RemoteFilesData.instance.LoadConfigData();
+
+            Item a = RemoteFilesData.instance.songList["A.mp3"];
+            Assert.Equal(100f, a.bmp);
+            Assert.Equal(0.5f, a.startTime);
+            Assert.Equal(50, a.diamonds);
+            Assert.Equal(95.5f, RemoteFilesData.instance.songList["B.mp3"].bmp);
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = culture;
+        }
     }
 }

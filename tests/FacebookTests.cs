@@ -71,6 +71,24 @@ public class FacebookTests : GameTest
     }
 
     [Fact]
+    public void AFirstLoadOfTheRecordThatFailsIsTriedAgainAtTheNextLaunch()
+    {
+        LaunchHomeWithDatabase(0, "{");
+        Environment.SetEnvironmentVariable("GAME_FACEBOOK_USER", "100:Ann");
+        Click(Login);
+        Host.Wait(1);
+        Assert.Null(CoreUser.instance.user);
+        Assert.NotNull(Host.Find("Canvas/MessagePopup(Clone)"));
+        Host.Quit();
+
+        File.WriteAllText(Path.Combine(dataPath, "firebase.json"), "{\"Users\":{\"uid100\":{\"fbId\":\"100\",\"gameData\":\"{\\\"diamonds\\\":400}\"}}}");
+        Launch();
+        Assert.True(Recorded("Type=Existing_User"));
+        Assert.Equal("400", Text("Canvas/Top/Gems"));
+        Assert.Empty(Host.Errors);
+    }
+
+    [Fact]
     public void BoardsListThePlayerAndFriendsByScoreWithRanks()
     {
         LaunchHomeWithDatabase(50, "{\"Users\":{"

@@ -105,6 +105,7 @@ public class HomeTests : GameTest
             Assert.Equal("50", Text("Canvas/Top/Gems"));
             Assert.Equal("Neon Harbour", Text(Rows + "Opened(Clone)#1/Name"));
             Assert.True(Recorded("item_buy item_type=SONG item_name=Neon Harbour item_value=-150"));
+            Assert.True(Recorded("[AppsFlyer] lvup_2"));
 
             Click(Rows + "Video(Clone)");
             Assert.True(Recorded("reward=UNLOCKSONG"));

@@ -47,7 +47,7 @@ public class ShopAdsAnalyticsTests : GameTest
     {
         Launch();
         Assert.True(Recorded("[Analytics] bad_impression location=LOADING_GAME"));
-        Assert.True(Recorded("[AppsFlyer] banner_ad_click_1"));
+        Assert.False(Recorded("[AppsFlyer] banner_ad_click"));
 
         Tap();
         Die(11);
