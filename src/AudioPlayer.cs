@@ -42,7 +42,7 @@ public class AudioPlayer: MonoBehaviour
 		androidMediaPlayer = new AndroidJavaObject("android.media.MediaPlayer");
 	}
 
-	void Destroy()
+	void OnDestroy()
 	{
 		if (androidMediaPlayer != null)
 		{

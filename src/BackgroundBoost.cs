@@ -133,12 +133,9 @@ public class BackgroundBoost : MonoBehaviour {
         if (timer > 0)
         {
             float t = 0;
-            // The step is fixed from the first frame's deltaTime, so the real duration changes if
-            // the frame rate changes mid-move.
-            float delta = Time.deltaTime / timer;
             while (t < 1)
             {
-                t += delta;
+                t += Time.deltaTime / timer;
                 transform.SetLocalPosition(Vector3.Lerp(startPos, endPos, t));
                 yield return null;
             }
@@ -158,11 +155,9 @@ public class BackgroundBoost : MonoBehaviour {
         if (timer > 0)
         {
             float t = 0;
-            // The step is fixed from the first frame, as in the move loop.
-            float delta = Time.deltaTime / timer;
             while (t < 1)
             {
-                t += delta;
+                t += Time.deltaTime / timer;
                 _color.a = Mathf.Lerp(0, maxAlpha, t);
                 image.color = _color;
                 yield return null;
@@ -182,10 +177,9 @@ public class BackgroundBoost : MonoBehaviour {
         if (timer > 0)
         {
             float t = 0;
-            float delta = Time.deltaTime / timer;
             while (t < 1)
             {
-                t += delta;
+                t += Time.deltaTime / timer;
                 _color.a = Mathf.Lerp(maxAlpha, 0, t);
                 image.color = _color;
                 yield return null;

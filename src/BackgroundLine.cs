@@ -60,7 +60,9 @@ public class BackgroundLine : MonoBehaviour {
         int index = UnityEngine.Random.Range(0, colors.Count);
         image.color = colors[index];
 		transform.localPosition = linePos;
-		// Each line lasts 0.3 seconds after a random delay of up to 1 second.
+		// Each line lasts 0.3 seconds after a random delay of up to 1 second; a new line ends the
+		// one still running.
+		StopAllCoroutines();
 		StartCoroutine(_RunAnimation(0.3f));
 
 	}
@@ -70,9 +72,8 @@ public class BackgroundLine : MonoBehaviour {
 		yield return new WaitForSeconds(ranDelay);
 		if (timer > 0) {
             float t = 0;
-		   	float delta = Time.deltaTime/timer;
 		   	while( t < 1 ){
-				t += delta;
+				t += Time.deltaTime/timer;
 				float width = Mathf.Lerp(startWidth, endWidth, t);
 				image.rectTransform.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, width);
 				yield return null;

@@ -20,9 +20,9 @@ public class Colletor : MonoBehaviour {
         {
             if (GameController.c.b.ph.boosting)
             {
-                // Once the offset passes 5 in either direction, the step flips and halves, so a
-                // step of 1 becomes -0.5, then 0.25.
-                if (Math.Abs(boost_positionX) > 5)
+                // Once the offset passes 5 heading outward, the step flips and halves, so a step
+                // of 1 becomes -0.5, then 0.25.
+                if (Math.Abs(boost_positionX) > 5 && Math.Sign(boost_positionX) == Math.Sign(boost_sign))
                 {
                     boost_sign *= -0.5f;
                 }

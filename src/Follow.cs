@@ -55,7 +55,7 @@ public class Follow : MonoBehaviour
         if (Ball.b && GameController.c && Ball.b.gameObject.activeSelf && GameController.c.isBoost)
         {
             glowEffectPos = Ball.b.transform.position;
-            glowEffect_0.transform.SetPosition(glowEffectPos);
+            glowEffect_0.transform.SetPosition(glowEffectPos, Space.World);
         }
     }
     void Update ()

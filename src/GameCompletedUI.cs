@@ -117,8 +117,7 @@ public class GameCompletedUI : MonoBehaviour
             }
 
             // Fallback picks the other song with the fewest best stars; starting at 4 means any
-            // song with at most 3 stars qualifies. If no other song exists, levelPath stays null
-            // and the lookup throws.
+            // song with at most 3 stars qualifies. If no other song exists, nothing is suggested.
             if (nextSong == null)
             {                             
                 string levelPath = null;
@@ -131,7 +130,10 @@ public class GameCompletedUI : MonoBehaviour
                         levelPath = path;
                     }
                 }
-                nextSong = RemoteFilesData.instance.songList[levelPath];
+                if (levelPath != null)
+                {
+                    nextSong = RemoteFilesData.instance.songList[levelPath];
+                }
             }
 
             if (nextSong != null)
@@ -353,7 +355,9 @@ public class GameCompletedUI : MonoBehaviour
             string screenShotFileName = "screenshot.png";
             string screenShotPath = Application.persistentDataPath + "/" + screenShotFileName;         
             // The relative name is saved under persistentDataPath on mobile, matching the path
-            // polled below; capture happens at the end of the frame, hence the wait.
+            // polled below; capture happens at the end of the frame, hence the wait. The file of
+            // an earlier share is removed first, so the wait is for this one.
+            System.IO.File.Delete(screenShotPath);
             ScreenCapture.CaptureScreenshot(screenShotFileName);
 
             StartCoroutine(delayedShare(screenShotPath, string.Empty));
@@ -363,8 +367,7 @@ public class GameCompletedUI : MonoBehaviour
 
     IEnumerator delayedShare(string screenShotPath, string text)
     {
-        // Polls each frame; an old screenshot file from an earlier share already satisfies this
-        // check.
+        // Polls each frame until the capture is written.
         while (!System.IO.File.Exists(screenShotPath))
         {
             yield return null;

@@ -195,12 +195,9 @@ public class Physics2 : MonoBehaviour
         if (timer > 0)
         {
             float t = 0f;
-            // The step is fixed from the first frame's deltaTime, so the actual duration depends
-            // on the frame rate.
-            float delta = Time.deltaTime / timer;
 					
 				    while (t < 1.0f) {
-					    t += delta;
+					    t += Time.deltaTime / timer;
                 
                 transform.position = positionOriginal + UnityEngine.Random.insideUnitSphere * shakeAmount;
 						    yield return null;
@@ -223,7 +220,7 @@ public class Physics2 : MonoBehaviour
 		Spawner.s.extraPositionY = 0f;
 		for (var i = 0; i < Spawner.s.blockList.Count; i++)
 		{
-			if (i == 4 && transform.position.x < Spawner.s.GetMaxDistance())
+			if (i == 4 && Mathf.Abs(transform.position.x) < Spawner.s.GetMaxDistance())
 				Spawner.s.blockList[i].obj.transform.position = Util.SetPositionXY(Spawner.s.blockList[i].obj.transform.position, transform.position.x, posY);
 			else
 				Spawner.s.blockList[i].obj.transform.position = Util.SetPositionY(Spawner.s.blockList[i].obj.transform.position, posY);
@@ -268,10 +265,9 @@ public class Physics2 : MonoBehaviour
 		if (timer > 0f)
 		{
 			float t = 0f;
-			float delta = Time.deltaTime / timer;
 			
 			while (t < 1.0f) {
-				t += delta;
+				t += Time.deltaTime / timer;
 
 				var cPos = Follow.f.mainCamera.transform.localPosition;
 				cPos.y = Mathf.Lerp(6f, -3f, t);
@@ -297,10 +293,9 @@ public class Physics2 : MonoBehaviour
 		if (timer > 0f)
 		{
 			float t = 0f;
-			float delta = Time.deltaTime / timer;
 			
 			while (t < 1.0f) {
-				t += delta;
+				t += Time.deltaTime / timer;
 
 				color.a = Mathf.Lerp(0f, 0.5f, t);
 				Follow.f.glowEffect_0.color = color;
@@ -334,10 +329,9 @@ public class Physics2 : MonoBehaviour
 		if (timer > 0f)
 		{
 			float t = 0f;
-			float delta = Time.deltaTime / timer;
 			
 			while (t < 1.0f) {
-				t += delta;
+				t += Time.deltaTime / timer;
 
 				var scale = Mathf.Lerp(1, 15, t);
 				Follow.f.explosionEffect.transform.SetScale(scale);
@@ -363,10 +357,9 @@ public class Physics2 : MonoBehaviour
 		if (timer > 0f)
 		{
 			float t = 0f;
-			float delta = Time.deltaTime / timer;
 			
 			while (t < 1.0f) {
-				t += delta;
+				t += Time.deltaTime / timer;
 
 				color.a = Mathf.Lerp(0.5f, 0f, t);
 				Follow.f.glowEffect_0.color = color;

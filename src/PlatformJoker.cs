@@ -100,10 +100,9 @@ public class PlatformJoker : MonoBehaviour
 		if (flyTime > 0)
 		{
 			flyTime -= Time.deltaTime;
-			// flyTime counts down from 0.5, but Lerp is clamped to the 0–1 range, so the platform
-			// ends up at the halfway point and then snaps to flyEndPosition once flyTime goes
-			// negative.
-			position = Vector3.Lerp(flyEndPosition, flyStartPosition, flyTime);
+			// flyTime counts down from 0.5, so twice it runs from 1 to 0: the platform falls from
+			// flyStartPosition to flyEndPosition.
+			position = Vector3.Lerp(flyEndPosition, flyStartPosition, flyTime * 2);
 		}
 		else if (flyTime < 0f)
 		{

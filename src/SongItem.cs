@@ -194,6 +194,9 @@ public class SongItem : MonoBehaviour
             }
         }
 
+        if (rankPanel != null && CoreUser.instance != null) {
+            FriendLoaded ();
+        }
         OnEnable ();
     }
 

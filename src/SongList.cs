@@ -188,8 +188,9 @@ public class SongList : MonoBehaviour {
 
     public void ScrollChange()
     {
-        // The up button shows while the content offset is below 300, sliding in from y 100 to 0.
-        if (container.anchoredPosition.y < 300)
+        // The up button shows once the content is scrolled 300 or more down, sliding in from y 100
+        // to 0.
+        if (container.anchoredPosition.y >= 300)
         {
             if (!upButton.activeSelf)
             {

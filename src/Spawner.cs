@@ -360,15 +360,15 @@ public class Spawner : MonoBehaviour, GameSubscriber {
     /// </summary>
     public void PrepareStage(bool isDefault = false, bool newBackground = true) {
         gameLevel = spawnCount / RemoteVariables.BoosterInterval;
-        if (playCount == 10) {
+        if (playCount >= 10) {
             gameLevel += 1;
         }
         if (gameLevel > 3) {
             gameLevel = 3;
         }
-        // Because newBackground defaults to true, every call except the (false, false) one from
-        // Spawn resets to stage 0.
-        if (isDefault || newBackground) {
+        // Only the default call resets to stage 0; a new background after a boost plays the
+        // checkpoint sound and draws a stage like Spawn does.
+        if (isDefault) {
             gameStageId = 0;
         } else {
             if (newBackground && spawnCount > RemoteVariables.Block_Total) {
@@ -781,11 +781,8 @@ public class Spawner : MonoBehaviour, GameSubscriber {
         bl.comboMa.SetColor("_TintColor", comboMaColor);
         if (timer > 0) {
             float t = 0;
-            // The step comes from the first frame's delta, so the fade takes a fixed number of
-            // frames; its real length varies with frame rate.
-            float delta = Time.deltaTime / timer;
             while (t < 1f) {
-                t += delta;
+                t += Time.deltaTime / timer;
                 var bs = Mathf.Lerp(0.035f, 0.35f, t);
                 bl.combo.transform.SetScale(bs);
                 // The marker rises in step with its growth: at scale 0.035 it sits at 2.2, at 0.35

@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 
 /// <summary>
@@ -115,10 +116,10 @@ public class SuperpoweredSDK : MonoBehaviour
 			{
 				string[] sArray = bpmStr.Split('|');
 
-				bpm = float.Parse(sArray[0]);
+				bpm = float.Parse(sArray[0], CultureInfo.InvariantCulture);
 				float tickMS = 60 / bpm;
 
-				offset = (float.Parse(sArray[1]) / 1000) + 0.835f * tickMS ;
+				offset = (float.Parse(sArray[1], CultureInfo.InvariantCulture) / 1000) + 0.835f * tickMS ;
 
 				if (offset > tickMS)
 				{
@@ -255,13 +256,10 @@ public class SuperpoweredSDK : MonoBehaviour
 		{
 			float t = 0;
 
-			// The step is fixed from the first frame's delta, so the real fade time follows the
-			// frame rate. Lerp clamps t, so the last step lands exactly on the target.
-			float delta = Time.deltaTime / timer;
-
+			// Lerp clamps t, so the last step lands exactly on the target.
 			while (t < 1)
 			{
-				t += delta;
+				t += Time.deltaTime / timer;
 				SetVolume(Mathf.Lerp(orignial, destination, t));
 
 				yield return null;
@@ -270,6 +268,8 @@ public class SuperpoweredSDK : MonoBehaviour
 
 		PauseMusic();
 		SetVolume(destination);
+		// The stored volume is kept, so a later SmoothPlay fades back in to it.
+		currVolume = orignial;
 		instance.SetPosition(0, false);
 	}
 
@@ -285,11 +285,9 @@ public class SuperpoweredSDK : MonoBehaviour
 		{
 			float t = 0;
 
-			float delta = Time.deltaTime / timer;
-
 			while (t < 1)
 			{
-				t += delta;
+				t += Time.deltaTime / timer;
 				SetVolume(Mathf.Lerp(orignial, destination, t));
 
 				yield return null;

@@ -29,9 +29,9 @@ public static class TransformExtensions
     public static void SetPosition(this Transform tf, Vector3 pos, Space space = Space.Self)
     {
         if (space == Space.Self)
-            tf.position = pos;
-        else
             tf.localPosition = pos;
+        else
+            tf.position = pos;
     }
 
     /// <summary>
@@ -138,9 +138,9 @@ public static class TransformExtensions
     public static void SetRotation(this Transform tf, Vector3 rot, Space space = Space.Self)
     {
         if (space == Space.Self)
-            tf.rotation = Quaternion.Euler(rot);
-        else
             tf.localRotation = Quaternion.Euler(rot);
+        else
+            tf.rotation = Quaternion.Euler(rot);
     }
 
     public static float GetRotation2D(this Transform tf, Space space = Space.Self)
@@ -148,7 +148,7 @@ public static class TransformExtensions
         // Euler z comes back in [0, 360); this maps it to [-180, 180), e.g. 270 becomes -90 and 90
         // stays 90.
         float rot = space == Space.Self ?
-            tf.rotation.eulerAngles.z : tf.localRotation.eulerAngles.z;
+            tf.localRotation.eulerAngles.z : tf.rotation.eulerAngles.z;
         if (rot >= 180)
             rot -= 360;
 
@@ -158,9 +158,9 @@ public static class TransformExtensions
     public static void SetRotation2D(this Transform tf, float rot, Space space = Space.Self)
     {
         if (space == Space.Self)
-            tf.rotation = Quaternion.Euler(Vector3.forward * rot);
-        else
             tf.localRotation = Quaternion.Euler(Vector3.forward * rot);
+        else
+            tf.rotation = Quaternion.Euler(Vector3.forward * rot);
     }
 
 }

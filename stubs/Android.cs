@@ -85,6 +85,7 @@ namespace android.media
         }
 
         public void stop(int streamID) { }
+        public void release() { sounds.Clear(); }
     }
 
     public class MediaPlayer
@@ -96,5 +97,6 @@ namespace android.media
         public void setDataSource(java.io.FileDescriptor fd, long offset, long length) { path = fd.path; }
         public void prepare() { duration = (int)com.minonia.superpowered.MusicPlay.LengthMs(path); }
         public int getDuration() { return duration; }
+        public void release() { reset(); }
     }
 }

@@ -23,6 +23,7 @@ namespace UnityEngine
         static readonly Dictionary<string, Func<GameObject>> prefabBuilders = new Dictionary<string, Func<GameObject>>();
         static readonly Dictionary<string, GameObject> prefabs = new Dictionary<string, GameObject>();
         static readonly List<Action> resetActions = new List<Action>();
+        internal static readonly List<Action> endOfFrame = new List<Action>();
 
         static List<GameObject> roots = new List<GameObject>();
         static List<Component> components = new List<Component>();
@@ -104,6 +105,11 @@ namespace UnityEngine
                 CallAll("Update");
                 StepCoroutines();
                 CallAll("LateUpdate");
+                foreach (Action a in endOfFrame.ToList())
+                {
+                    a();
+                }
+                endOfFrame.Clear();
             });
         }
 
@@ -211,6 +217,7 @@ namespace UnityEngine
             prefabs.Clear();
             pendingScene = null;
             pendingLoads.Clear();
+            endOfFrame.Clear();
             activeScene = "";
             scheduler.Clear();
             Time.Reset();

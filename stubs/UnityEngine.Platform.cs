@@ -182,11 +182,11 @@ namespace UnityEngine
 
     public static class ScreenCapture
     {
-        // No renderer: writes a blank PNG of the screen's size.
+        // No renderer: writes a blank PNG of the screen's size at the end of the frame, as the engine does.
         public static void CaptureScreenshot(string filename)
         {
             string path = Path.IsPathRooted(filename) ? filename : Application.persistentDataPath + "/" + filename;
-            File.WriteAllBytes(path, Texture2D.BlankPng(Screen.width, Screen.height));
+            Host.endOfFrame.Add(() => File.WriteAllBytes(path, Texture2D.BlankPng(Screen.width, Screen.height)));
         }
     }
 

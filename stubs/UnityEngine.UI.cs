@@ -72,7 +72,7 @@ namespace UnityEngine.UI
         public ButtonClickedEvent onClick = new ButtonClickedEvent();
     }
 
-    public class ScrollRect : Behaviour
+    public class ScrollRect : MonoBehaviour
     {
         [Serializable]
         public class ScrollRectEvent : UnityEvent<Vector2> { }
@@ -80,7 +80,18 @@ namespace UnityEngine.UI
         public RectTransform content;
         public Vector2 velocity;
         public ScrollRectEvent onValueChanged = new ScrollRectEvent();
+        Vector2 lastPosition;
 
         public void StopMovement() { velocity = Vector2.zero; }
+
+        // As in the engine, a move of the content by code is reported too.
+        void LateUpdate()
+        {
+            if (content != null && content.anchoredPosition != lastPosition)
+            {
+                lastPosition = content.anchoredPosition;
+                onValueChanged.Invoke(lastPosition);
+            }
+        }
     }
 }

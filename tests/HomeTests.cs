@@ -128,10 +128,14 @@ public class HomeTests : GameTest
             Click("Canvas/FileSelector(Clone)/Scroll View/Content/Row(Clone)");
             Assert.True(Host.Find(Rows + "Local(Clone)").transform.localPosition.y > Host.Find(Rows + "Opened(Clone)").transform.localPosition.y);
 
+            // The Up button shows only once the list is scrolled well down.
             Host.Scroll("Canvas/Home/Songs/Scroll View", 200);
+            Assert.Null(Host.Find("Canvas/Home/Songs/Up"));
+            Host.Scroll("Canvas/Home/Songs/Scroll View", 400);
             Click("Canvas/Home/Songs/Up");
             Host.Wait(0.5f);
             Assert.Equal(0f, SongList.instance.container.anchoredPosition.y);
+            Assert.Null(Host.Find("Canvas/Home/Songs/Up"));
             Assert.Empty(Host.Errors);
         }
     }

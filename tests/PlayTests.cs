@@ -30,6 +30,9 @@ public class PlayTests : GameTest
             Steer();
             Host.Frame();
         }
+        // The explosion ring is set where the ball is, in world space.
+        Assert.Equal(Ball.b.transform.position.y, Follow.f.explosionEffect.position.y, 3);
+        Assert.Equal(Ball.b.transform.position.x, Follow.f.explosionEffect.position.x, 3);
         float start = Ball.b.transform.position.y;
         int score = GameController.c.GetScore();
         int points = GameController.c.GetBaseScore();

@@ -1,4 +1,6 @@
+using System;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -80,10 +82,15 @@ public class ResultTests : GameTest
         Assert.Equal(15 + 2 * gems, CoreData.instance.GetDiamonds());
         Assert.Equal(2 * gems, GameController.c.diamond);
 
+        // The capture is written at the end of the frame; a second share waits for its own.
         Click("Canvas/Result/Share");
-        Host.Frame();
+        Host.Frames(2);
         Assert.True(File.Exists(Path.Combine(dataPath, "screenshot.png")));
         Assert.True(Recorded("[NativeShare]"));
+        Click("Canvas/Result/Share");
+        Assert.Single(Host.Records, r => r.StartsWith("[NativeShare]"));
+        Host.Frames(2);
+        Assert.Equal(2, Host.Records.Count(r => r.StartsWith("[NativeShare]")));
         Click("Canvas/Result/Rank");
         Assert.NotNull(Host.Find("Canvas/LeaderBoard(Clone)"));
 
@@ -91,6 +98,23 @@ public class ResultTests : GameTest
         Host.Wait(1);
         Assert.Equal("Home", Host.ActiveScene);
         Assert.True(Recorded("tutorial_finish"));
+        Assert.Empty(Host.Errors);
+    }
+
+    [Fact]
+    public void WithOnlyThePlayedSongInTheCatalogueNoNextSongIsOffered()
+    {
+        string songs = Path.Combine(dataPath, "songs.csv");
+        File.WriteAllText(songs, "Path,Name,BMP,StartTime,Diamonds,Type,Normal\nThe_Cavalry.mp3,First Gallop,120,0.5,0,OPEN,1\n");
+        File.WriteAllText(Path.Combine(dataPath, "remote.csv"), "Key,Value\nDataVersion,1.1.0\nConfigPath,file://" + songs + "\n");
+        Environment.SetEnvironmentVariable("GAME_REMOTE_VARIABLES", Path.Combine(dataPath, "remote.csv"));
+        StartRun();
+        Assert.Single(RemoteFilesData.instance.songList);
+        GameController.c.replayCount = RemoteVariables.MaxContinue;
+        Die(3);
+        Assert.True(UIController.ui.gameover.activeSelf);
+        Assert.Null(Host.Find("Canvas/Result/NextSong"));
+        Assert.NotNull(Host.Find("Canvas/Result/X2Diamond/VideoButton"));
         Assert.Empty(Host.Errors);
     }
 }
