@@ -176,7 +176,7 @@ namespace UnityEngine
             Run(() =>
             {
                 scroll.content.anchoredPosition = new Vector2(scroll.content.anchoredPosition.x, y);
-                scroll.onValueChanged.Invoke(scroll.content.anchoredPosition);
+                scroll.ReportMove();
             });
             return true;
         }

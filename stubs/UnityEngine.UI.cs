@@ -87,6 +87,11 @@ namespace UnityEngine.UI
         // As in the engine, a move of the content by code is reported too.
         void LateUpdate()
         {
+            ReportMove();
+        }
+
+        internal void ReportMove()
+        {
             if (content != null && content.anchoredPosition != lastPosition)
             {
                 lastPosition = content.anchoredPosition;
