@@ -39,8 +39,8 @@ public class BackgroundLine : MonoBehaviour {
 	public void RunAnimation() {
 		// About 80% of lines land in the middle half of the width, and the rest split evenly
 		// between the two outer quarters.
-		var checkUp = RandomByPercent(80);
-		if (checkUp) {
+		var checkMiddle = RandomByPercent(80);
+		if (checkMiddle) {
 			linePos.x = Random.Range(-screenWidth/4, screenWidth/4);
 		}
 		else {

@@ -7,7 +7,7 @@ using System;
 /// </summary>
 public class Colletor : MonoBehaviour {
     private float boost_positionX = 0;
-    private float boost_sign = 1;
+    private float boost_step = 1;
     private void OnTriggerEnter(Collider col)
     {
         if (col.CompareTag("Tree")) {
@@ -22,11 +22,11 @@ public class Colletor : MonoBehaviour {
             {
                 // Once the offset passes 5 heading outward, the step flips and halves, so a step
                 // of 1 becomes -0.5, then 0.25.
-                if (Math.Abs(boost_positionX) > 5 && Math.Sign(boost_positionX) == Math.Sign(boost_sign))
+                if (Math.Abs(boost_positionX) > 5 && Math.Sign(boost_positionX) == Math.Sign(boost_step))
                 {
-                    boost_sign *= -0.5f;
+                    boost_step *= -0.5f;
                 }
-                boost_positionX += boost_sign;
+                boost_positionX += boost_step;
                 // Lifts the road piece by 20 times Block_Total so it reappears further along.
                 col.gameObject.transform.position = Util.SetPositionXY(col.gameObject.transform.position, boost_positionX, col.gameObject.transform.position.y + 20 * RemoteVariables.Block_Total);
 

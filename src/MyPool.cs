@@ -26,36 +26,36 @@ public class MyPool : MonoBehaviour {
     }
 
     public static void SetColor(Color c) {
-        foreach (SpriteRenderer ps in queue) {
-            ps.color = c;
+        foreach (SpriteRenderer sprite in queue) {
+            sprite.color = c;
         }
     }
 
     public static void Spawn(Vector3 pos, Transform parent) {
 
         // Rotated on every reuse, so the angles add up over repeated spawns.
-        SpriteRenderer ps = queue.Dequeue();
-        ps.gameObject.SetActive(true);
-        ps.transform.position = pos;
-        ps.transform.Rotate(Vector3.up * Random.Range(0, 360));
-        ps.transform.SetParent(parent, true);
+        SpriteRenderer sprite = queue.Dequeue();
+        sprite.gameObject.SetActive(true);
+        sprite.transform.position = pos;
+        sprite.transform.Rotate(Vector3.up * Random.Range(0, 360));
+        sprite.transform.SetParent(parent, true);
 
         // Re-enqueued at once, so the queue never empties and the 11th spawn takes back the first
         // sprite.
-        queue.Enqueue(ps);
+        queue.Enqueue(sprite);
     }
 
     public static void Reset() {
-        foreach (SpriteRenderer ps in queue) {
-            ps.gameObject.SetActive(false);
+        foreach (SpriteRenderer sprite in queue) {
+            sprite.gameObject.SetActive(false);
         }
     }
 
     public static void Hide(float y) {
-        foreach (SpriteRenderer ps in queue) {
+        foreach (SpriteRenderer sprite in queue) {
             // Hides sprites below the given height plus one unit.
-            if (ps.transform.position.y < y + 1) {
-                ps.gameObject.SetActive(false);
+            if (sprite.transform.position.y < y + 1) {
+                sprite.gameObject.SetActive(false);
             }
         }
     }

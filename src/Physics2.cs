@@ -458,7 +458,7 @@ public class Physics2 : MonoBehaviour
 		// Set to return to the original location at the same time and the same speed.
 		var v = rb.velocity;
 		// This value is always overwritten below.
-		var fSpan = -(8f*jumpHeight) / (currentJumpTime * currentJumpTime);
+		var gravityY = -(8f*jumpHeight) / (currentJumpTime * currentJumpTime);
 
 		// maxY and minY are the take-off and landing speeds with unit gravity for a rise of
 		// jumpHeight and a fall of jumpHeight minus Block_Span; their sum over the jump time gives
@@ -466,17 +466,17 @@ public class Physics2 : MonoBehaviour
 		var maxY = Mathf.Sqrt(2f * jumpHeight);
 		var minY = Mathf.Sqrt(2f * (jumpHeight - RemoteVariables.Block_Span));
 		var gravity = (maxY + minY) / currentJumpTime; 	
-		fSpan = -Mathf.Pow(gravity, 2);
+		gravityY = -Mathf.Pow(gravity, 2);
 
 		// Set Gravity
 		var vGravity = Physics.gravity;
-		vGravity.y = fSpan;
+		vGravity.y = gravityY;
 		// Gravity is global, so the change affects every rigidbody in the scene.
 		Physics.gravity = vGravity;
 		
 		// Take-off speed is gravity times the time to fall jumpHeight, so the ball peaks exactly
 		// jumpHeight above its start.
-		v.y = Mathf.Abs(fSpan) * GetDropTime(jumpHeight);
+		v.y = Mathf.Abs(gravityY) * GetDropTime(jumpHeight);
 
 		if (!drop)
 			rb.velocity = v;
@@ -526,7 +526,7 @@ public class Physics2 : MonoBehaviour
 		var scale = 0;
 		var remain = 0f;
 		
-		scale = (int)(Spawner.s.spawnCount / RemoteVariables.BoosterInterval);
+		scale = Spawner.s.spawnCount / RemoteVariables.BoosterInterval;
 		remain = Spawner.s.spawnCount % RemoteVariables.BoosterInterval;
 
 		// The speed multiplier steps every BoosterInterval spawns and is interpolated within each

@@ -140,8 +140,8 @@ public class PlatformJoker : MonoBehaviour
 			{
 				// At 7 per second the sag curve runs for about 0.14 s.
 				sinkTime -= Time.deltaTime * 7f;
-                var f = curve.Evaluate(sinkTime) * RemoteVariables.Block_Sag;
-				position.y = y + f; 
+                var sag = curve.Evaluate(sinkTime) * RemoteVariables.Block_Sag;
+				position.y = y + sag; 
             }
             
 			// Switching sets x after moving, so a swap overrides the slide motion.

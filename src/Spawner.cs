@@ -112,8 +112,8 @@ public class Spawner : MonoBehaviour, GameSubscriber {
             pos.y = RemoteVariables.Block_Span + maxPosition.y;
             pos.z = RemoteVariables.Block_SpanZ + maxPosition.z;
         } else {
-            pos.y = (float)RemoteVariables.Block_Span * spawnCount;
-            pos.z = (float)RemoteVariables.Block_SpanZ * spawnCount;
+            pos.y = RemoteVariables.Block_Span * spawnCount;
+            pos.z = RemoteVariables.Block_SpanZ * spawnCount;
         }
 
         // A HyperJump block sets extraPositionY, so only the next block is lifted by the extra
@@ -376,15 +376,15 @@ public class Spawner : MonoBehaviour, GameSubscriber {
             }
             // Until the tenth play the last config entry is left out of the draw. A repeat of the
             // previous stage is bumped to the next id, wrapping to 0.
-            int num = UnityEngine.Random.Range(0, playCount < 10 ? GAME_CONFIG.config.Count - 1 : GAME_CONFIG.config.Count);
-            if (num == prevStageId) {
-                num++;
-                if (num >= GAME_CONFIG.config.Count) {
-                    num = 0;
+            int stageId = UnityEngine.Random.Range(0, playCount < 10 ? GAME_CONFIG.config.Count - 1 : GAME_CONFIG.config.Count);
+            if (stageId == prevStageId) {
+                stageId++;
+                if (stageId >= GAME_CONFIG.config.Count) {
+                    stageId = 0;
                 }
             }
-            gameStageId = (num);
-            prevStageId = num;
+            gameStageId = stageId;
+            prevStageId = stageId;
         }
 
         if (GAME_CONFIG.config[gameStageId].type == GAME_STAGE.Relax) {
@@ -783,11 +783,11 @@ public class Spawner : MonoBehaviour, GameSubscriber {
             float t = 0;
             while (t < 1f) {
                 t += Time.deltaTime / timer;
-                var bs = Mathf.Lerp(0.035f, 0.35f, t);
-                bl.combo.transform.SetScale(bs);
+                var scale = Mathf.Lerp(0.035f, 0.35f, t);
+                bl.combo.transform.SetScale(scale);
                 // The marker rises in step with its growth: at scale 0.035 it sits at 2.2, at 0.35
                 // it sits at 22.
-                Vector3 pos = new Vector3(0, bs / 0.035f * 2.2f, 0);
+                Vector3 pos = new Vector3(0, scale / 0.035f * 2.2f, 0);
                 bl.combo.transform.SetLocalPosition(pos);
                 comboMaColor.a = Mathf.Lerp(50, 0, t) / 255f;
                 bl.comboMa.SetColor("_TintColor", comboMaColor);
