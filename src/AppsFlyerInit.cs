@@ -58,17 +58,17 @@ public class AppsFlyerInit : MonoBehaviour
 
     public static void TrackLvl()
     {
-        var v = CoreData.SongUnlockCount();
+        var unlockCount = CoreData.SongUnlockCount();
 
-        if(v <= 10)
+        if(unlockCount <= 10)
         {
             AppsFlyer.trackRichEvent("lvup_" + CoreData.SongUnlockCount().ToString(), param);
         }
-        else if (v == RemoteFilesData.instance.songList.Count-2)
+        else if (unlockCount == RemoteFilesData.instance.songList.Count-2)
         {
             AppsFlyer.trackRichEvent("lvup_maxminus2", param);
         }
-        else if (v == RemoteFilesData.instance.songList.Count)
+        else if (unlockCount == RemoteFilesData.instance.songList.Count)
         {
             AppsFlyer.trackRichEvent("lvup_max", param);
 

@@ -33,17 +33,17 @@ public class CSVReader : MonoBehaviour {
         Dictionary<int, GAME_STAGE> stages = new Dictionary<int, GAME_STAGE>();
         if (!string.IsNullOrEmpty(csvText)) {
             // A value of -1 means the header was not found, so no cell can match that column.
-            int colWitdh = -1, colName = -1, colBmp = -1, colStartTime = -1, colDiamonds = -1, colType = -1;
+            int colPath = -1, colName = -1, colBmp = -1, colStartTime = -1, colDiamonds = -1, colType = -1;
             // The grid is one wider than the widest row, so the upper bound as an exclusive limit
             // still reaches every real column.
             for (int i = 0; i < grid.GetUpperBound(0); i++) {
                 // Get field by header
                 if (grid[i, 0] != null) {
-                    string hea = grid[i, 0].Trim();
-                    if (hea != "") {
-                        switch (hea) {
+                    string header = grid[i, 0].Trim();
+                    if (header != "") {
+                        switch (header) {
                             case "Path":
-                                colWitdh = i;
+                                colPath = i;
                                 break;
                             case "Name":
                                 colName = i;
@@ -64,7 +64,7 @@ public class CSVReader : MonoBehaviour {
                                 // Any other header is tried as a GAME_STAGE name, and headers that
                                 // are not stage names are ignored.
                                 try {
-                                    GAME_STAGE gst = (GAME_STAGE)System.Enum.Parse(typeof(GAME_STAGE), hea);
+                                    GAME_STAGE gst = (GAME_STAGE)System.Enum.Parse(typeof(GAME_STAGE), header);
                                     stages[i] = gst;
                                 } catch {
                                 }
@@ -80,7 +80,7 @@ public class CSVReader : MonoBehaviour {
                 for (int x = 0; x < grid.GetUpperBound(0); x++) {
                     if (grid[x, y] != null) {
                         string str = grid[x, y].Trim();
-                        if (x == colWitdh) {
+                        if (x == colPath) {
                             conf.path = str;
                         } else if (x == colName) {
                             conf.name = str;

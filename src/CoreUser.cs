@@ -160,27 +160,27 @@ public class CoreUser : MonoBehaviour
                         alldt += ",";
                         if (itemList.ContainsKey("diamonds"))
                         {
-                            alldt += (string)itemList["diamonds"].ToString();
+                            alldt += itemList["diamonds"].ToString();
                         }
                         alldt += ",";
                         if (itemList.ContainsKey("retry"))
                         {
-                            alldt += (string)itemList["retry"].ToString();
+                            alldt += itemList["retry"].ToString();
                         }
                         alldt += ",";
                         if (itemList.ContainsKey("revive"))
                         {
-                            alldt += (string)itemList["revive"].ToString();
+                            alldt += itemList["revive"].ToString();
                         }
                         alldt += ",";
                         if (itemList.ContainsKey("perfect_count"))
                         {
-                            alldt += (string)itemList["perfect_count"].ToString();
+                            alldt += itemList["perfect_count"].ToString();
                         }
                         alldt += ",";
                         if (itemList.ContainsKey("selected_theme"))
                         {
-                            alldt += (string)itemList["selected_theme"].ToString();
+                            alldt += itemList["selected_theme"].ToString();
                         }
                     }
                 }
@@ -412,13 +412,13 @@ public class CoreUser : MonoBehaviour
 
 
             int count = 0;
-            foreach (var dd in friends)
+            foreach (var entry in friends)
             {
-                Dictionary<string, object> d = (Dictionary<string, object>)dd;
+                Dictionary<string, object> friendData = (Dictionary<string, object>)entry;
                 // Each friend's Facebook id maps under Links to a Firebase user id; results arrive
                 // in any order, so completion is detected by counting callbacks, failed ones
                 // included.
-                Task t = db.Child("Links").Child(d["id"].ToString()).GetValueAsync().ContinueWithOnMainThread(task =>
+                Task t = db.Child("Links").Child(friendData["id"].ToString()).GetValueAsync().ContinueWithOnMainThread(task =>
                 {
                     count += 1;
                     if (task.IsFaulted)
@@ -430,10 +430,10 @@ public class CoreUser : MonoBehaviour
                         DataSnapshot snapshot = task.Result;
                         if (snapshot != null && snapshot.Value != null)
                         {
-                            UserEntry user = new UserEntry();
-                            user.fbId = snapshot.Key;
-                            user.auId = snapshot.Value.ToString();
-                            friendList.Add(user);
+                            UserEntry friend = new UserEntry();
+                            friend.fbId = snapshot.Key;
+                            friend.auId = snapshot.Value.ToString();
+                            friendList.Add(friend);
                         }
                     }
                     // Only the callback that brings count to the friend total triggers the reload;
