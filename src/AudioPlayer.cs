@@ -104,15 +104,15 @@ public class AudioPlayer: MonoBehaviour
                     duration = int_duration / 1000f;
                 }
 
-                int one = 1;
-                int id = androidSoundPool.Call<int>("load", afd, one);
+                int priority = 1;
+                int id = androidSoundPool.Call<int>("load", afd, priority);
                 if (id != 0)
                 {
                     AudioPlayerData data;
                     data = new AudioPlayerData();
                     data.id = id;
                     data.time = duration;
-                    data.flag = true;
+                    data.loaded = true;
                     dictionary.Add(name,data);
                 }
             }
@@ -129,7 +129,7 @@ public class AudioPlayer: MonoBehaviour
             if (!Configuration.instance.SoundIsOn())
                 return;
 
-            if ( dictionary.TryGetValue(name, out data ) && data.flag)
+            if ( dictionary.TryGetValue(name, out data ) && data.loaded)
             {
                 int priority = 0;
                 int repeat = loop ? -1 : 0; // -1 loop forever, 0 one time
@@ -206,6 +206,6 @@ public class AudioPlayer: MonoBehaviour
 	{
 		public int id;
 		public float time;
-        public bool flag;
+        public bool loaded;
 	}
 }

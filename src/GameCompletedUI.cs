@@ -235,10 +235,10 @@ public class GameCompletedUI : MonoBehaviour
             SoundManager.instance.PlayGameButton();
             if (BoardManager.instance == null)
             {
-                GameObject go1 = Util.ShowPopUp("LeaderBoard");
-                if (go1 != null)
+                GameObject popup = Util.ShowPopUp("LeaderBoard");
+                if (popup != null)
                 {
-                    go1.GetComponent<BoardManager>().SetupBoard(Util.SongToBoardId(songPath), CoreData.GetBestScore(songPath));
+                    popup.GetComponent<BoardManager>().SetupBoard(Util.SongToBoardId(songPath), CoreData.GetBestScore(songPath));
                 }
             }
         }

@@ -31,7 +31,7 @@ public class GroundMusic : MonoBehaviour
         Play(item, SongItem.loadingImg);
     }
 
-    public void StopMusic(bool flag = true)
+    public void StopMusic(bool smooth = true)
     {
         if (musicCoroutine != null)
         {
@@ -42,7 +42,7 @@ public class GroundMusic : MonoBehaviour
             SongItem.loadingImg.SetActive(false);
         }
 
-        if (flag)
+        if (smooth)
         {
             SuperpoweredSDK.instance.SmoothStop(fadeTime);
         }

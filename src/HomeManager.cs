@@ -88,8 +88,8 @@ public class HomeManager : MonoBehaviour
             return;
         }
         TopBar.instance.ToggleDiamond(true);
-        Item sc = CoreData.instance.GetCurrentSong();
-        songName.text = sc.name;
+        Item currentSong = CoreData.instance.GetCurrentSong();
+        songName.text = currentSong.name;
         
         if (Tips.instance != null)
         {

@@ -58,7 +58,7 @@ public class SongList : MonoBehaviour {
     {
         container.anchoredPosition = Vector2.zero;
         positionY = 0;
-        Dictionary<string, Item> localSongList = RemoteFilesData.instance.localSongList;
+        Dictionary<string, Item> songList = RemoteFilesData.instance.localSongList;
         // Imported rows are always destroyed and recreated, so removed imports disappear.
         foreach (GameObject item in localItems.Values)
         {
@@ -68,7 +68,7 @@ public class SongList : MonoBehaviour {
         facebookButton.SetActive(false);
         // Must run before the loops, since it advances positionY past the upload button row.
         ShowUploadButton2();
-        foreach (Item item in localSongList.Values)
+        foreach (Item item in songList.Values)
         {
             SONGTYPE type = CoreData.GetSongType(item.path, item.type);
             GameObject go = null;
@@ -81,8 +81,8 @@ public class SongList : MonoBehaviour {
             positionY += itemHeight;
         }
 
-        localSongList = RemoteFilesData.instance.songList;
-            foreach (Item item in localSongList.Values)
+        songList = RemoteFilesData.instance.songList;
+            foreach (Item item in songList.Values)
             {
                 SONGTYPE type = CoreData.GetSongType(item.path, item.type);
                 GameObject go = null;

@@ -117,13 +117,13 @@ public class SuperpoweredSDK : MonoBehaviour
 				string[] sArray = bpmStr.Split('|');
 
 				bpm = float.Parse(sArray[0], CultureInfo.InvariantCulture);
-				float tickMS = 60 / bpm;
+				float beatTime = 60 / bpm;
 
-				offset = (float.Parse(sArray[1], CultureInfo.InvariantCulture) / 1000) + 0.835f * tickMS ;
+				offset = (float.Parse(sArray[1], CultureInfo.InvariantCulture) / 1000) + 0.835f * beatTime ;
 
-				if (offset > tickMS)
+				if (offset > beatTime)
 				{
-					offset = offset % tickMS;
+					offset = offset % beatTime;
 				}
 
 			}
@@ -164,7 +164,7 @@ public class SuperpoweredSDK : MonoBehaviour
 	public float GetPosition()
 	{
 		float position = 0;
-		position = (float)musicPlay.CallStatic<float>("onSuperpoweredGetPosition") / 1000.0f;
+		position = musicPlay.CallStatic<float>("onSuperpoweredGetPosition") / 1000.0f;
 
 		return position;
 	}
