@@ -62,7 +62,7 @@ public class AppsFlyerInit : MonoBehaviour
 
         if(unlockCount <= 10)
         {
-            AppsFlyer.trackRichEvent("lvup_" + CoreData.SongUnlockCount().ToString(), param);
+            AppsFlyer.trackRichEvent("lvup_" + unlockCount.ToString(), param);
         }
         else if (unlockCount == RemoteFilesData.instance.songList.Count-2)
         {
