@@ -631,9 +631,10 @@ namespace UnityEngine
                 }
             }
 
+            // A task for the main thread runs at once only when asked from the main thread.
             protected override bool TryExecuteTaskInline(Task task, bool taskWasPreviouslyQueued)
             {
-                return !taskWasPreviouslyQueued && TryExecuteTask(task);
+                return Thread.CurrentThread == mainThread && !taskWasPreviouslyQueued && TryExecuteTask(task);
             }
 
             protected override IEnumerable<Task> GetScheduledTasks()
